@@ -1,0 +1,4 @@
+namespace EasyMessenger.ClassLib
+{
+    public delegate void FileSendHandler(FileSender fileSender);
+}

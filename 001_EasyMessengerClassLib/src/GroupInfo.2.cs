@@ -1,0 +1,4 @@
+namespace EasyMessenger.ClassLib
+{
+    public delegate void GroupAddedHandler(User from, GroupInfo groupInfo);
+}
