@@ -233,7 +233,7 @@ namespace EasyMessenger.ClassLib
 					m_CurFileSize=fileSize;
 
 					/*如果文件夹不存在，则创建*/
-					string sName=fileName.Remove(fileName.LastIndexOf("\\"));
+					string sName=fileName.Remove(fileName.LastIndexOf(Path.DirectorySeparatorChar));
 					if( !Directory.Exists(sName) )
 					{
 						Directory.CreateDirectory(sName);

@@ -101,10 +101,10 @@ namespace EasyMessenger.ClassLib
             this.m_Recver = recver;
 
             this.m_StartFolder = startFolder;
-            // The trailing backslash makes Replace strip the folder and its separator, so "C:\a"
+            // The trailing separator makes Replace strip the folder and its separator, so "C:\a"
             // becomes "C:\a\" and "C:\a\b\x.txt" is sent as "b\x.txt".
-            if (!this.m_StartFolder.EndsWith("\\"))
-                this.m_StartFolder += "\\";
+            if (!this.m_StartFolder.EndsWith(Path.DirectorySeparatorChar.ToString()))
+                this.m_StartFolder += Path.DirectorySeparatorChar;
             this.m_FileNames = fileNames;
             this.m_TotalSize = totalSize;
 

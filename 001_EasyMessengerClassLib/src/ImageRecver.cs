@@ -67,7 +67,7 @@ namespace EasyMessenger.ClassLib
                         FileStream stream;
                         string tempPath;
                         Assembly assembly = Assembly.GetAssembly(base.GetType());
-                        string directoryName = assembly.Location.Substring(0, assembly.Location.LastIndexOf(@"\"));
+                        string directoryName = assembly.Location.Substring(0, assembly.Location.LastIndexOf(Path.DirectorySeparatorChar));
                         try
                         {
                             socket.SendTimeout = 0x3e8;

@@ -18,7 +18,7 @@ namespace EasyMessenger.ClassLib
 
         //构造函数
         public TeleAutoReplyMsg(TeleUser from, TeleUser to, TeleMessage msg)
-            : base(TeleHeader.AUTO_REPLY)
+            : base((byte)TeleFunctionType.AutoReplyMessage)
         {
             m_From = from;
             m_To = to;
@@ -40,7 +40,7 @@ namespace EasyMessenger.ClassLib
         public TeleAutoReplyMsg(byte[] bytes)
             : base(bytes)
         {
-            int offset = TeleBase.EMHeadLength;
+            int offset = TeleBase.MsgHeaderLength;
 
             //解析用户From
             byte[] userInfoBytes = GetInfoFromBytes(offset, TeleUser.UserInfoLength);

@@ -17,7 +17,7 @@ namespace EasyMessenger.ClassLib
 
 
         public TeleFaceRequestMsg(TeleUser from, TeleUser to)
-            : base(TeleHeader.FACE_REQUEST)
+            : base((byte)TeleFunctionType.FaceFileRequest)
         {
             m_From = from;
             m_To = to;
@@ -36,7 +36,7 @@ namespace EasyMessenger.ClassLib
         {
             // Only the two user blocks are read; Msg is never set by either constructor and stays
             // null.
-            int offset = TeleBase.EMHeadLength;
+            int offset = TeleBase.MsgHeaderLength;
 
             //解析用户From
             byte[] userInfoBytes = GetInfoFromBytes(offset, TeleUser.UserInfoLength);

@@ -9,7 +9,7 @@ namespace EasyMessenger.ClassLib
         { get { return m_UserInfo; } }
 
         public TeleLogin(TeleUser user)
-            : base(TeleHeader.LOGIN)
+            : base((byte)TeleFunctionType.Login)
         {
             m_UserInfo = user;
             // The packet is the header followed by one user block of UserInfoLength bytes.
@@ -21,7 +21,7 @@ namespace EasyMessenger.ClassLib
         {
             // The user block starts right after the header, matching the order written by the
             // other constructor.
-            int offset = TeleBase.EMHeadLength;
+            int offset = TeleBase.MsgHeaderLength;
             byte[] userInfoBytes = GetInfoFromBytes(offset, EasyMessenger.ClassLib.TeleUser.UserInfoLength);
             m_UserInfo = new TeleUser(userInfoBytes);
         }

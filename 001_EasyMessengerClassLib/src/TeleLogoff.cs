@@ -9,7 +9,7 @@ namespace EasyMessenger.ClassLib
         { get { return m_UserInfo; } }
 
         public TeleLogoff(TeleUser user)
-            : base(TeleHeader.LOGOFF)
+            : base((byte)TeleFunctionType.Logoff)
         {
             m_UserInfo = user;
             // The packet is the header followed by one user block of UserInfoLength bytes.
@@ -21,7 +21,7 @@ namespace EasyMessenger.ClassLib
         {
             // The user block starts right after the header, in the order the sending constructor
             // wrote it.
-            int offset = TeleBase.EMHeadLength;
+            int offset = TeleBase.MsgHeaderLength;
             byte[] userInfoBytes = GetInfoFromBytes(offset, EasyMessenger.ClassLib.TeleUser.UserInfoLength);
             m_UserInfo = new TeleUser(userInfoBytes);
         }

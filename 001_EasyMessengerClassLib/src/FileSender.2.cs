@@ -1,4 +1,0 @@
-namespace EasyMessenger.ClassLib
-{
-    public delegate void FileSendHandler(FileSender fileSender);
-}

@@ -1,0 +1,140 @@
+using System;
+using System.Drawing;
+using EasyMessenger.ClassLib;
+using Xunit;
+
+namespace EasyMessenger.Tests
+{
+    /// <summary>The started MainControl against packets from itself and from made-up peers.</summary>
+    [Collection("MainControl")]
+    public class MainControlTests
+    {
+        readonly MainControlFixture m_Fixture;
+        static readonly Font MsgFont = new Font("SimSun", 9F);
+
+        public MainControlTests(MainControlFixture fixture)
+        {
+            m_Fixture = fixture;
+        }
+
+        static TeleUser Stranger(string ip)
+        {
+            return new TeleUser("陌生人", ip, 2, "", ConstData.EMVersion, "", "");
+        }
+
+        User MeOnline()
+        {
+            foreach (User user in m_Fixture.Control.GetUserList())
+                if (user.IP == m_Fixture.Me.IP) return user;
+            return null;
+        }
+
+        EMMessage Received(string text)
+        {
+            return MainControlFixture.WaitFor(m_Fixture.Messages, (EMMessage m) => m.MsgContent == text);
+        }
+
+        [Fact]
+        public void APrivateMessageToMyselfArrivesAndIsAnsweredWhenAutoReplyIsOn()
+        {
+            User me = MeOnline();
+            Assert.NotNull(me);
+            string text = "私聊 " + Guid.NewGuid();
+            m_Fixture.Control.SetAutoReply(new AutoReplyInfo(true, "我不在 " + text));
+            try
+            {
+                m_Fixture.Control.SendMessage(new EMMessage(MessageType.P2PMessage, me, me, String.Empty, MsgFont, Color.Green, text));
+                EMMessage got = Received(text);
+                Assert.Equal(MessageType.P2PMessage, got.Type);
+                Assert.Equal(me.IP, got.From.IP);
+                Assert.Equal(Color.Green.ToArgb(), got.FontColor.ToArgb());
+                Assert.Equal(MessageType.AutoReplyMessage, Received("我不在 " + text).Type);
+            }
+            finally
+            {
+                m_Fixture.Control.SetAutoReply(new AutoReplyInfo(false, String.Empty));
+            }
+        }
+
+        [Fact]
+        public void AnOfflineUserCannotBeWrittenTo()
+        {
+            User offline = new User("离线", "10.66.0.1", 1, "", "");
+            var e = Assert.Throws<Exception>(() => m_Fixture.Control.SendMessage(
+                new EMMessage(MessageType.P2PMessage, m_Fixture.Me, offline, String.Empty, MsgFont, Color.Black, "x")));
+            Assert.Equal("对不起,该用户目前不在线!", e.Message);
+        }
+
+        [Fact]
+        public void AGroupMessageIsDeliveredOnlyForAJoinedGroup()
+        {
+            string joined = "J" + Environment.TickCount, notJoined = "N" + Environment.TickCount;
+            DataManager.SetGroupInfo(new GroupInfo("已加入", "", joined, true));
+            DataManager.SetGroupInfo(new GroupInfo("未加入", "", notJoined, false));
+            try
+            {
+                var send = new SendBC();
+                send.Send(new TeleGroupMsg(Stranger("10.66.0.2"), notJoined, new TeleMessage(MsgFont, Color.Blue, "不该收到 " + notJoined)).Bytes);
+                send.Send(new TeleGroupMsg(Stranger("10.66.0.2"), joined, new TeleMessage(MsgFont, Color.Blue, "组消息 " + joined)).Bytes);
+                EMMessage got = Received("组消息 " + joined);
+                Assert.Equal(joined, got.GroupID);
+                Assert.Equal("陌生人", got.From.UserName);
+                System.Threading.Thread.Sleep(1000);
+                lock (m_Fixture.Messages.SyncRoot)
+                    foreach (EMMessage m in m_Fixture.Messages)
+                        Assert.NotEqual(notJoined, m.GroupID);
+            }
+            finally
+            {
+                DataManager.DeleteGroupInfo(DataManager.GetGroupInfoByID(joined));
+                DataManager.DeleteGroupInfo(DataManager.GetGroupInfoByID(notJoined));
+            }
+        }
+
+        [Fact]
+        public void AnAddGroupPacketForMeAddsTheGroup()
+        {
+            string id = "A" + Environment.TickCount;
+            var info = new TeleGroupInfo(new GroupInfo("邀请组", "受邀", id, false));
+            new SendBC().Send(new TeleAddGroup(Stranger("10.66.0.3"), new TeleUser(m_Fixture.Me), info).Bytes);
+            try
+            {
+                Assert.NotNull(MainControlFixture.WaitFor(m_Fixture.GroupsAdded, (GroupInfo g) => g.GroupID == id));
+                GroupInfo stored = DataManager.GetGroupInfoByID(id);
+                Assert.Equal("邀请组", stored.GroupName);
+                Assert.True(stored.GroupJoinFlag);
+            }
+            finally
+            {
+                DataManager.DeleteGroupInfo(DataManager.GetGroupInfoByID(id));
+            }
+        }
+
+        [Fact]
+        public void AUserLogsInAndOff()
+        {
+            var send = new SendBC();
+            send.Send(new TeleLogin(Stranger("10.66.0.4")).Bytes);
+            Assert.NotNull(MainControlFixture.WaitFor(m_Fixture.Logins, (User u) => u.IP == "10.66.0.4"));
+            send.Send(new TeleLogoff(Stranger("10.66.0.4")).Bytes);
+            Assert.NotNull(MainControlFixture.WaitFor(m_Fixture.Logoffs, (User u) => u.IP == "10.66.0.4"));
+            foreach (User user in m_Fixture.Control.GetUserList())
+                Assert.NotEqual("10.66.0.4", user.IP);
+        }
+
+        [Fact]
+        public void ASystemMessageChangesTheServer()
+        {
+            string before = DataManager.GetUDPServer();
+            try
+            {
+                new SendBC().Send(new TeleSystemMsg(new TeleMessage(MsgFont, Color.Black, "change_server_ip 10.66.0.99")).Bytes);
+                Assert.True(MainControlFixture.WaitFor(() => DataManager.GetUDPServer() == "10.66.0.99"));
+            }
+            finally
+            {
+                DataManager.SetUDPServer(before);
+            }
+        }
+    }
+}
