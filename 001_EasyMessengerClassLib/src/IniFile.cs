@@ -74,7 +74,7 @@ namespace EasyMessenger.ClassLib
 				string dir=Path.GetDirectoryName(m_Path);
 				if(dir!=String.Empty && !Directory.Exists(dir))
 					Directory.CreateDirectory(dir);
-				File.WriteAllLines(m_Path,(string[])lines.ToArray(typeof(string)),Encoding.UTF8);
+				File.WriteAllLines(m_Path,(string[])lines.ToArray(typeof(string)),new UTF8Encoding(false));
 			}
 		}
 

@@ -1444,8 +1444,8 @@ namespace EasyMessenger.GUI
 			// Once the shop page has loaded, later visibility changes do not reload it. The page
 			// is fetched first only to test that it can be reached. If that throws, ERR.htm from
 			// the startup folder is shown instead. Its URL does not end in taobao.html, so the
-			// next visibility change tries again.
-			if(!this.taobaoWebBrowser.Url.ToString().EndsWith("taobao.html",StringComparison.CurrentCultureIgnoreCase))
+			// next visibility change tries again. A browser with no engine keeps a null Url, read as "".
+			if(!Convert.ToString(this.taobaoWebBrowser.Url).EndsWith("taobao.html",StringComparison.CurrentCultureIgnoreCase))
 			{
 				try
 				{
@@ -1494,7 +1494,7 @@ namespace EasyMessenger.GUI
 			userListView.LargeImageList=faceLargeList;
 
 			System.Reflection.Assembly asm = System.Reflection.Assembly.GetAssembly(this.GetType()); //取得assembly
-			string sSourcePath = asm.Location.Substring(0, asm.Location.LastIndexOf("\\"));      
+			string sSourcePath = asm.Location.Substring(0, asm.Location.LastIndexOf(Path.DirectorySeparatorChar));      
 
 			m_ChatFormList=new ArrayList();
 			m_MessageList=new ArrayList();           
