@@ -1,6 +1,8 @@
 using System;
 using System.Drawing;
+using System.IO;
 using System.Net;
+using System.Text;
 using System.Windows.Forms;
 using EasyMessenger.ClassLib;
 
@@ -25,6 +27,8 @@ namespace EasyMessenger.GUI
 		private CheckBox m_AutoReplyCheck=new CheckBox();
 		private TextBox m_AutoReplyBox=new TextBox();
 		private TextBox m_ServerBox=new TextBox();
+		private Label m_FaceFileLabel=new Label();
+		private string m_FaceFileName;
 
 		private User m_UserInfo;
 		private bool m_UserInfoChanged=false;
@@ -71,6 +75,7 @@ namespace EasyMessenger.GUI
 			m_UserInfo=myInfo;
 			m_AutoReply=autoReply;
 			m_UDPServer=udpServer;
+			m_FaceFileName=myInfo.FaceFileName;
 
 			this.Text="Easy Messenger 设置";
 			this.FormBorderStyle=FormBorderStyle.FixedDialog;
@@ -95,7 +100,7 @@ namespace EasyMessenger.GUI
 			m_DescribeBox.SetBounds(8,70,365,50);
 			FormLayout.AddLabel(userPage,"头像：",126,365);
 			m_FaceListView.Name="faceListView";
-			m_FaceListView.SetBounds(8,144,365,170);
+			m_FaceListView.SetBounds(8,144,365,140);
 			m_FaceListView.LargeImageList=faceList;
 			m_FaceListView.MultiSelect=false;
 			m_FaceListView.HideSelection=false;
@@ -111,6 +116,15 @@ namespace EasyMessenger.GUI
 			userPage.Controls.Add(m_NameBox);
 			userPage.Controls.Add(m_DescribeBox);
 			userPage.Controls.Add(m_FaceListView);
+			Button faceFileButton=new Button();
+			faceFileButton.Text="自定义头像...";
+			faceFileButton.SetBounds(8,290,100,24);
+			faceFileButton.Click+=new EventHandler(faceFileButton_Click);
+			m_FaceFileLabel.SetBounds(112,294,260,18);
+			if(myInfo.FaceIndex==-1)
+				m_FaceFileLabel.Text=m_FaceFileName;
+			userPage.Controls.Add(faceFileButton);
+			userPage.Controls.Add(m_FaceFileLabel);
 
 			//自动回复
 			TabPage autoReplyPage=AddPage("自动回复");
@@ -145,6 +159,31 @@ namespace EasyMessenger.GUI
 			return page;
 		}
 
+		/// <summary>
+		/// Takes a picture as one's face: it is copied into ReceivedImages beside the exe, from
+		/// where it is sent to a peer that asks for it, and the face index becomes -1.
+		/// </summary>
+		private void faceFileButton_Click(object sender, EventArgs e)
+		{
+			OpenFileDialog dialog=new OpenFileDialog();
+			dialog.Filter="图片文件|*.bmp;*.gif;*.jpg;*.jpeg;*.png;*.ico|所有文件|*.*";
+			if(dialog.ShowDialog(this)!=DialogResult.OK)
+				return;
+			string fileName=Path.GetFileName(dialog.FileName);
+			// TeleUser carries the name in 50 bytes.
+			if(Encoding.UTF8.GetByteCount(fileName)>50)
+			{
+				MessageBox.Show(this,"图片的文件名太长，请改短后再试!",this.Text);
+				return;
+			}
+			string folder=Path.Combine(Application.StartupPath,"ReceivedImages");
+			Directory.CreateDirectory(folder);
+			File.Copy(dialog.FileName,Path.Combine(folder,fileName),true);
+			m_FaceFileName=fileName;
+			m_FaceFileLabel.Text=fileName;
+			m_FaceListView.SelectedItems.Clear();
+		}
+
 		public void ShowTabPage(int index)
 		{
 			m_TabControl.SelectedIndex=index;
@@ -168,14 +207,24 @@ namespace EasyMessenger.GUI
 				return;
 			}
 
+			// A face from the list, else the picture taken, else the face as it was.
 			int faceIndex=m_MyInfo.FaceIndex;
+			string faceFileName=m_FaceFileName;
 			if(m_FaceListView.SelectedIndices.Count>0)
+			{
 				faceIndex=m_FaceListView.SelectedIndices[0];
+				faceFileName=string.Empty;
+			}
+			else if(m_FaceFileName!=m_MyInfo.FaceFileName)
+			{
+				faceIndex=-1;
+			}
 			m_UserInfo=new User(userName,m_MyInfo.IP,faceIndex,m_DescribeBox.Text,
-				m_MyInfo.EMVersion,m_MyInfo.RealIP,m_MyInfo.FaceFileName);
+				m_MyInfo.EMVersion,m_MyInfo.RealIP,faceFileName);
 			// On a first run nothing is stored yet, so the user info is saved even unchanged.
 			m_UserInfoChanged=DataManager.IsFirstRun || userName!=m_MyInfo.UserName
-				|| faceIndex!=m_MyInfo.FaceIndex || m_DescribeBox.Text!=m_MyInfo.UserDiscribe;
+				|| faceIndex!=m_MyInfo.FaceIndex || m_DescribeBox.Text!=m_MyInfo.UserDiscribe
+				|| faceFileName!=m_MyInfo.FaceFileName;
 
 			m_AutoReply=new AutoReplyInfo(m_AutoReplyCheck.Checked,m_AutoReplyBox.Text);
 			m_AutoReplyChanged=m_AutoReply.AutoReplyFlag!=m_OldAutoReply.AutoReplyFlag

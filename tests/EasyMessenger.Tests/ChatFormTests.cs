@@ -3,7 +3,9 @@ using System.Collections;
 using System.Drawing;
 using System.IO;
 using System.Threading;
+using System.Reflection;
 using System.Windows.Forms;
+using System.Xml;
 using EasyMessenger.ClassLib;
 using EasyMessenger.GUI;
 using Xunit;
@@ -80,26 +82,143 @@ namespace EasyMessenger.Tests
             chat.Close();
         }
 
+        User MeOnline()
+        {
+            foreach (User user in m_Fixture.Control.GetUserList())
+                if (user.IP == m_Fixture.Me.IP) return user;
+            return null;
+        }
+
+        ChatForm ChatWithMyself(User peer, Hashtable adKeywords, Hashtable linkADList)
+        {
+            var chat = new ChatForm(m_Fixture.Me, peer, new ImageList(), adKeywords, linkADList);
+            chat.SendMessage += m_Fixture.Control.SendMessage;
+            chat.Show();
+            return chat;
+        }
+
         [Fact]
-        public void AnAcceptedOfferIsReceivedIntoTheChosenFolder()
+        public void AFolderSentFromAChatArrivesWholeInTheChosenFolderAndIsRecorded()
         {
             string src = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(src);
-            File.WriteAllText(Path.Combine(src, "报告.txt"), "内容");
+            Directory.CreateDirectory(Path.Combine(src, "资料", "子目录"));
+            File.WriteAllText(Path.Combine(src, "资料", "报告.txt"), "内容");
+            File.WriteAllText(Path.Combine(src, "资料", "子目录", "附件.txt"), "附件内容");
+            Directory.CreateDirectory(Path.Combine(Application.StartupPath, "History"));
             FileRecver offer = null;
             m_Fixture.FileOffer = r => offer = r;
-            var peer = new User("发送者", "127.0.0.1", 1, "", "1", "127.0.0.1", "");
-            new FileSender(peer, peer, src, new[] { Path.Combine(src, "报告.txt") }, 6).Start();
+
+            ChatForm sender = ChatWithMyself(MeOnline(), new Hashtable(), new Hashtable());
+            ((FolderBrowserDialog)typeof(ChatForm).GetField("m_FolderDialog", BindingFlags.NonPublic | BindingFlags.Instance)
+                .GetValue(sender)).SelectedPath = Path.Combine(src, "资料");
+            Assert.True(Ui.AnswersDialog(() => Ui.Tool(sender, "sendFolderButton").PerformClick()));
             Assert.True(Ui.Pump(() => offer != null));
 
-            ChatForm chat = Private();
-            chat.OnFileRecieving(offer);
-            Assert.Contains("报告.txt", Ui.Find<Label>(chat, "fileLabel").Text);
+            ChatForm receiver = Private();
+            receiver.OnFileRecieving(offer);
+            Assert.Contains(Path.Combine("资料", "报告.txt"), Ui.Find<Label>(receiver, "fileLabel").Text);
             string save = Path.Combine(src, "收到");
-            Ui.Type(chat, "folderBox", save);
-            Ui.Click(chat, "acceptButton");
-            Assert.True(Ui.Pump(() => Ui.Find<Label>(chat, "fileLabel").Text.StartsWith("接收完成")));
-            Assert.Equal("内容", File.ReadAllText(Path.Combine(save, "报告.txt")));
+            Ui.Type(receiver, "folderBox", save);
+            Ui.Click(receiver, "acceptButton");
+            Assert.True(Ui.Pump(() => Ui.Find<Label>(receiver, "fileLabel").Text.StartsWith("接收完成")
+                && Ui.Find<Label>(sender, "fileLabel").Text == "2 个文件发送完成。"));
+            Assert.Equal("内容", File.ReadAllText(Path.Combine(save, "资料", "报告.txt")));
+            Assert.Equal("附件内容", File.ReadAllText(Path.Combine(save, "资料", "子目录", "附件.txt")));
+
+            var history = new XmlDocument();
+            history.Load(Path.Combine(Application.StartupPath, "History", "History.xml"));
+            Assert.NotNull(history.SelectSingleNode(string.Format("//user[@ip='{0}']/date/file[@name='{1}']",
+                m_Fixture.Me.IP, Path.Combine(save, "资料", "子目录", "附件.txt"))));
+            sender.Close();
+            receiver.Close();
+        }
+
+        [Fact]
+        public void AGroupChatListsItsMembersAndAnInvitationAddsTheGroupAtTheInvitee()
+        {
+            string id = "G" + Environment.TickCount;
+            new SendBC().Send(new TeleAlive(new TeleUser("组员", "10.66.0.7", 1, "", "1", "", ""), new ArrayList { id }).Bytes);
+            var group = new GroupInfo("新讨论组", "", id, true);
+            var chat = new ChatForm(m_Fixture.Me, group, new ImageList(), m_Fixture.Control.GetUserList, new Hashtable(), new Hashtable());
+            chat.SendMessage += m_Fixture.Control.SendMessage;
+            chat.Show();
+            ListView members = Ui.Find<ListView>(chat, "memberListView");
+            Assert.True(Ui.Pump(() => members.Items.Count == 1 && members.Items[0].Text == "组员"));
+
+            var invite = (ToolStripDropDownButton)Ui.Tool(chat, "inviteButton");
+            invite.ShowDropDown();
+            ToolStripItem myself = null;
+            foreach (ToolStripItem item in invite.DropDownItems)
+            {
+                Assert.NotEqual("组员", item.Text);
+                if (item.Text == m_Fixture.Me.UserName) myself = item;
+            }
+            invite.HideDropDown();
+            myself.PerformClick();
+            try
+            {
+                Assert.NotNull(MainControlFixture.WaitFor(m_Fixture.GroupsAdded, (GroupInfo g) => g.GroupID == id));
+                Assert.Equal("新讨论组", DataManager.GetGroupInfoByID(id).GroupName);
+            }
+            finally
+            {
+                DataManager.DeleteGroupInfo(DataManager.GetGroupInfoByID(id));
+                chat.Close();
+            }
+        }
+
+        [Fact]
+        public void ACustomFaceIsAskedForAndShownOnceItArrives()
+        {
+            string face = Guid.NewGuid().ToString("N").Substring(0, 8) + ".png";
+            string served = Path.Combine(Application.StartupPath, "ReceivedImages");
+            Directory.CreateDirectory(served);
+            new Bitmap(8, 8).Save(Path.Combine(served, face), System.Drawing.Imaging.ImageFormat.Png);
+            m_Fixture.Me.FaceFileName = face;
+            try
+            {
+                User me = MeOnline();
+                var peer = new User(me.UserName, me.IP, -1, "", me.EMVersion, me.RealIP, face);
+                ChatForm chat = ChatWithMyself(peer, new Hashtable(), new Hashtable());
+                Assert.True(Ui.Pump(() => Ui.Find<PictureBox>(chat, "facePicture").Image != null));
+                Assert.Equal(File.ReadAllBytes(Path.Combine(served, face)), File.ReadAllBytes(Path.Combine(
+                    Path.GetDirectoryName(typeof(ImageRecver).Assembly.Location), "ReceivedImages", face)));
+                chat.Close();
+            }
+            finally
+            {
+                m_Fixture.Me.FaceFileName = "";
+            }
+        }
+
+        [Fact]
+        public void DetailsShowTheRealNameAndTheirToggleIsSaved()
+        {
+            GetRealNameFromIP.GetName(Peer.IP);
+            GetRealNameFromIP.SetName(Peer.IP, "赵六");
+            bool before = DataManager.GetUserDetailFlag();
+            ChatForm chat = Private();
+            Assert.Contains("实名：赵六", Ui.Find<Label>(chat, "detailLabel").Text);
+            Assert.Equal(before, Ui.Find<Panel>(chat, "detailPanel").Visible);
+            Ui.Tool(chat, "detailButton").PerformClick();
+            Assert.Equal(!before, DataManager.GetUserDetailFlag());
+            Assert.Equal(!before, Ui.Find<Panel>(chat, "detailPanel").Visible);
+            chat.Close();
+        }
+
+        [Fact]
+        public void AMessageWithAnAdKeywordIsFollowedByItsLink()
+        {
+            var chat = new ChatForm(Me, Peer, new ImageList(), new Hashtable { { "鞋子", "http://shop.example/shoes" } },
+                new Hashtable { { "今日特价", "http://shop.example/sale" } });
+            chat.Show();
+            Assert.Equal("今日特价", Ui.Find<LinkLabel>(chat, "linkADLabel").Text);
+            chat.OnMessageReceived(new EMMessage(MessageType.P2PMessage, Peer, Me, "", new Font("SimSun", 9F), Color.Black, "新鞋子到了"));
+            Ui.Type(chat, "inputBox", "没有广告词");
+            Ui.Click(chat, "sendButton");
+            string history = History(chat);
+            Assert.Contains("新鞋子到了\n  鞋子: http://shop.example/shoes\n", history);
+            Assert.Equal(1, history.Split(new[] { "http://shop.example/shoes" }, StringSplitOptions.None).Length - 1);
             chat.Close();
         }
     }

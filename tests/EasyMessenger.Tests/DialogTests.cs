@@ -25,10 +25,10 @@ namespace EasyMessenger.Tests
             form.Show();
 
             Ui.Type(form, "nameBox", " ");
-            Assert.True(Ui.ClosesMessageBox(() => Ui.Click(form, "okButton")));
+            Assert.True(Ui.AnswersDialog(() => Ui.Click(form, "okButton")));
             Ui.Type(form, "nameBox", "新名");
             Ui.Type(form, "serverBox", "not-an-ip");
-            Assert.True(Ui.ClosesMessageBox(() => Ui.Click(form, "okButton")));
+            Assert.True(Ui.AnswersDialog(() => Ui.Click(form, "okButton")));
             Assert.False(closed);
 
             Ui.Type(form, "describeBox", "新签名");
@@ -60,7 +60,7 @@ namespace EasyMessenger.Tests
             bool closed = false;
             group.OnFormClosed += () => closed = true;
             group.Show();
-            Assert.True(Ui.ClosesMessageBox(() => Ui.Click(group, "okButton")));
+            Assert.True(Ui.AnswersDialog(() => Ui.Click(group, "okButton")));
             Ui.Type(group, "nameBox", "讨论组");
             Ui.Type(group, "describeBox", "描述");
             Ui.Click(group, "okButton");
@@ -75,7 +75,7 @@ namespace EasyMessenger.Tests
             link.Show();
             Ui.Type(link, "textBox", "首页");
             Ui.Type(link, "urlBox", "");
-            Assert.True(Ui.ClosesMessageBox(() => Ui.Click(link, "okButton")));
+            Assert.True(Ui.AnswersDialog(() => Ui.Click(link, "okButton")));
             Ui.Type(link, "urlBox", "http://a.example/");
             Ui.Click(link, "okButton");
             Assert.True(Ui.Pump(() => closed));

@@ -36,18 +36,21 @@ namespace EasyMessenger.Tests
             return true;
         }
 
-        /// <summary>Runs act; a message box it opens is closed. Returns whether one opened.</summary>
-        public static bool ClosesMessageBox(Action act)
+        /// <summary>
+        /// Runs act; a message box or a file dialog that it opens is answered OK. Returns whether
+        /// one opened.
+        /// </summary>
+        public static bool AnswersDialog(Action act)
         {
             bool shown = false;
             var timer = new System.Windows.Forms.Timer { Interval = 200 };
             timer.Tick += delegate
             {
                 foreach (Form form in Application.OpenForms)
-                    if (form.GetType().FullName.Contains("MessageBox"))
+                    if (form.GetType().FullName.StartsWith("System.Windows.Forms."))
                     {
                         shown = true;
-                        form.Close();
+                        form.DialogResult = DialogResult.OK;
                         return;
                     }
             };
@@ -55,6 +58,11 @@ namespace EasyMessenger.Tests
             act();
             timer.Stop();
             return shown;
+        }
+
+        public static ToolStripItem Tool(Form form, string name)
+        {
+            return Find<ToolStrip>(form, "toolStrip").Items[name];
         }
     }
 }
