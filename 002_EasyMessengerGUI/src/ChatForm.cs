@@ -110,7 +110,7 @@ namespace EasyMessenger.GUI
 			Label titleLabel=new Label();
 			titleLabel.Name="titleLabel";
 			titleLabel.Font=new Font("SimSun",12F,FontStyle.Bold);
-			titleLabel.SetBounds(58,6,300,20);
+			titleLabel.SetBounds(58,2,300,26);
 			titleLabel.Text=IsPrivateChat ? m_TalkingWith.UserName : m_GroupInfo.GroupName;
 			Label describeLabel=new Label();
 			describeLabel.SetBounds(58,30,300,18);
@@ -126,7 +126,6 @@ namespace EasyMessenger.GUI
 				adLabel.Text=(string)entry.Key;
 				adLabel.SetBounds(this.ClientSize.Width-230,6,225,40);
 				adLabel.Anchor=AnchorStyles.Top|AnchorStyles.Right;
-				adLabel.TextAlign=ContentAlignment.TopRight;
 				adLabel.LinkClicked+=delegate { OpenLink((string)entry.Value); };
 				m_HeaderPanel.Controls.Add(adLabel);
 				break;
