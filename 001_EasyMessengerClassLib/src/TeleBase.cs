@@ -97,10 +97,11 @@ namespace EasyMessenger.ClassLib
             byte[] info = new byte[length];
             if (startIndex + length > m_Bytes.Length)
             {
-                length = m_Bytes.Length - startIndex;
+                length = Math.Max(0, m_Bytes.Length - startIndex);
             }
 
-            Array.Copy(m_Bytes, startIndex, info, 0, length);
+            if (length > 0)
+                Array.Copy(m_Bytes, startIndex, info, 0, length);
 
             return info;
         }

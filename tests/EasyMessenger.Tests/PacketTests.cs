@@ -1,3 +1,4 @@
+using System;
 using System.Collections;
 using System.Drawing;
 using EasyMessenger.ClassLib;
@@ -106,6 +107,13 @@ namespace EasyMessenger.Tests
             byte[] longer = new byte[bytes.Length + 5];
             bytes.CopyTo(longer, 0);
             Assert.Equal(new ArrayList { "12345678901234567890" }, new TeleAlive(longer).GroupIDList);
+
+            // A packet cut short (a relay read in pieces) reads as zeros past its end.
+            byte[] cut = new byte[300];
+            Array.Copy(new TeleGroupMsg(From, "-1", Msg).Bytes, cut, cut.Length);
+            var group = new TeleGroupMsg(cut);
+            Assert.Equal("", group.GroupID);
+            Assert.Equal("", group.Msg.MsgContent);
         }
 
         [Fact]
