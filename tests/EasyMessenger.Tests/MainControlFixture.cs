@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Diagnostics;
+using System.IO;
 using System.Threading;
 using EasyMessenger.ClassLib;
 using Xunit;
@@ -11,11 +12,13 @@ namespace EasyMessenger.Tests
 {
     /// <summary>
     /// The one MainControl of this test process (a second one could not bind UDP 52020), started
-    /// as MainForm starts it: with DataManager's user and every handler set before Start.
+    /// as MainForm starts it: with DataManager's user and every handler set before Start. Its
+    /// message server is the stand-in, started here on 127.0.0.1.
     /// </summary>
     public class MainControlFixture : IDisposable
     {
         public readonly MainControl Control = new MainControl();
+        readonly Process m_Server;
         public readonly User Me;
         public readonly ArrayList Logins = new ArrayList();
         public readonly ArrayList Logoffs = new ArrayList();
@@ -30,6 +33,15 @@ namespace EasyMessenger.Tests
             Control.OnMessageRecieved += m => Add(Messages, m);
             Control.OnGroupAdded += (from, g) => Add(GroupsAdded, g);
             Control.OnFileRecieving += r => FileOffer(r);
+            m_Server = Process.Start(new ProcessStartInfo("mono", "\"" + Path.Combine(
+                Path.GetDirectoryName(new Uri(typeof(MainControlFixture).Assembly.CodeBase).LocalPath), "MessageServer.exe") + "\"")
+                { UseShellExecute = false });
+            Assert.True(WaitFor(() =>
+            {
+                try { new System.Net.Sockets.TcpClient("127.0.0.1", ConstData.ServerMsgPort).Close(); return true; }
+                catch (System.Net.Sockets.SocketException) { return false; }
+            }));
+            DataManager.SetUDPServer("127.0.0.1");
             Me = DataManager.GetUserInfo();
             Control.Start(Me);
             Assert.NotNull(WaitFor(Logins, (User u) => u.IP == Me.IP));
@@ -68,6 +80,7 @@ namespace EasyMessenger.Tests
         public void Dispose()
         {
             Control.Close();
+            m_Server.Kill();
         }
     }
 

@@ -1,5 +1,9 @@
 using System;
 using System.Drawing;
+using System.IO;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
 using EasyMessenger.ClassLib;
 using Xunit;
 
@@ -122,13 +126,36 @@ namespace EasyMessenger.Tests
                 Assert.NotEqual("10.66.0.4", user.IP);
         }
 
+        /// <summary>
+        /// This test plays a program on a network that the MainControl's multicast does not
+        /// reach: it only talks to the message server (the stand-in), as such a program does.
+        /// </summary>
         [Fact]
-        public void ASystemMessageChangesTheServer()
+        public void AGroupMessageReachesAProgramWithoutMulticastThroughTheServer()
+        {
+            var remote = new TcpClient("127.0.0.1", ConstData.ServerRecvPort);
+            remote.GetStream().Write(Stranger("10.88.0.1").InfoBytes, 0, TeleUser.UserInfoLength);
+            remote.ReceiveTimeout = 20000;
+            Thread.Sleep(500);
+            string text = "经服务器 " + Guid.NewGuid();
+            m_Fixture.Control.SendMessage(new EMMessage(MessageType.GroupMessage, m_Fixture.Me, null, "0123456789", MsgFont, Color.Black, text));
+            var received = new MemoryStream();
+            var buffer = new byte[65535];
+            while (!Encoding.UTF8.GetString(received.ToArray()).Contains(text))
+                received.Write(buffer, 0, remote.GetStream().Read(buffer, 0, buffer.Length));
+            remote.Close();
+        }
+
+        [Fact]
+        public void ASystemMessageThroughTheServerChangesTheServer()
         {
             string before = DataManager.GetUDPServer();
             try
             {
-                new SendBC().Send(new TeleSystemMsg(new TeleMessage(MsgFont, Color.Black, "change_server_ip 10.66.0.99")).Bytes);
+                var sender = new TcpClient("127.0.0.1", ConstData.ServerMsgPort);
+                byte[] packet = new TeleSystemMsg(new TeleMessage(MsgFont, Color.Black, "change_server_ip 10.66.0.99")).Bytes;
+                sender.GetStream().Write(packet, 0, packet.Length);
+                sender.Close();
                 Assert.True(MainControlFixture.WaitFor(() => DataManager.GetUDPServer() == "10.66.0.99"));
             }
             finally
