@@ -14,12 +14,8 @@ namespace EasyMessenger.GUI
 
 		public AboutDialog()
 		{
-			this.Text="关于 Easy Messenger";
-			this.FormBorderStyle=FormBorderStyle.FixedDialog;
-			this.MaximizeBox=false;
-			this.MinimizeBox=false;
+			FormLayout.InitDialog(this,"关于 Easy Messenger",300,130);
 			this.StartPosition=FormStartPosition.CenterScreen;
-			this.ClientSize=new Size(300,130);
 
 			Label label=new Label();
 			label.SetBounds(10,10,280,70);

@@ -28,12 +28,8 @@ namespace EasyMessenger.GUI
 
 		public AddGroupForm()
 		{
-			this.Text="创建讨论组";
-			this.FormBorderStyle=FormBorderStyle.FixedDialog;
-			this.MaximizeBox=false;
-			this.MinimizeBox=false;
+			FormLayout.InitDialog(this,"创建讨论组",300,190);
 			this.StartPosition=FormStartPosition.CenterScreen;
-			this.ClientSize=new Size(300,190);
 
 			FormLayout.AddLabel(this,"讨论组名称：",10,280);
 			m_NameBox.Name="nameBox";

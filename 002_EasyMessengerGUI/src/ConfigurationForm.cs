@@ -77,12 +77,8 @@ namespace EasyMessenger.GUI
 			m_UDPServer=udpServer;
 			m_FaceFileName=myInfo.FaceFileName;
 
-			this.Text="Easy Messenger 设置";
-			this.FormBorderStyle=FormBorderStyle.FixedDialog;
-			this.MaximizeBox=false;
-			this.MinimizeBox=false;
+			FormLayout.InitDialog(this,"Easy Messenger 设置",400,400);
 			this.StartPosition=FormStartPosition.CenterScreen;
-			this.ClientSize=new Size(400,400);
 
 			m_TabControl.SetBounds(5,5,390,350);
 			this.Controls.Add(m_TabControl);

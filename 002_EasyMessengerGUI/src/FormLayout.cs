@@ -4,10 +4,20 @@ using System.Windows.Forms;
 namespace EasyMessenger.GUI
 {
 	/// <summary>
-	/// The label and the OK and Cancel buttons that the small dialogs share.
+	/// The dialog frame, the label and the OK and Cancel buttons that the small dialogs share.
 	/// </summary>
 	internal static class FormLayout
 	{
+		//固定大小的对话框：标题、客户区大小，无最大化和最小化按钮
+		public static void InitDialog(Form form,string text,int width,int height)
+		{
+			form.Text=text;
+			form.FormBorderStyle=FormBorderStyle.FixedDialog;
+			form.MaximizeBox=false;
+			form.MinimizeBox=false;
+			form.ClientSize=new System.Drawing.Size(width,height);
+		}
+
 		public static void AddLabel(Control parent,string text,int top,int width)
 		{
 			Label label=new Label();

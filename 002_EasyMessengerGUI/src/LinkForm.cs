@@ -28,11 +28,7 @@ namespace EasyMessenger.GUI
 
 		public LinkForm()
 		{
-			this.Text="添加收藏";
-			this.FormBorderStyle=FormBorderStyle.FixedDialog;
-			this.MaximizeBox=false;
-			this.MinimizeBox=false;
-			this.ClientSize=new Size(300,150);
+			FormLayout.InitDialog(this,"添加收藏",300,150);
 
 			FormLayout.AddLabel(this,"名称：",10,280);
 			m_TextBox.Name="textBox";

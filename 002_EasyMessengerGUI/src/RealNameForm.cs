@@ -16,12 +16,8 @@ namespace EasyMessenger.GUI
 		public RealNameForm(string name)
 		{
 			m_UserName=name;
-			this.Text="用户实名";
-			this.FormBorderStyle=FormBorderStyle.FixedDialog;
-			this.MaximizeBox=false;
-			this.MinimizeBox=false;
+			FormLayout.InitDialog(this,"用户实名",300,100);
 			this.StartPosition=FormStartPosition.CenterParent;
-			this.ClientSize=new Size(300,100);
 
 			FormLayout.AddLabel(this,"真实姓名：",10,280);
 			m_NameBox.Name="nameBox";
