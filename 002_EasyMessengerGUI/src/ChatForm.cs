@@ -73,28 +73,30 @@ namespace EasyMessenger.GUI
 
 		//私聊
 		public ChatForm(User me,User talkingWith,ImageList faceList,Hashtable adKeywords,Hashtable linkADList)
+			: this(me,talkingWith,null,faceList,null,adKeywords,linkADList)
 		{
-			m_Me=me;
-			m_TalkingWith=talkingWith;
-			m_FaceList=faceList;
-			m_ADKeywords=adKeywords;
-			m_LinkADList=linkADList;
-			InitializeComponent();
 			this.Text=string.Format("与 {0} 交谈",talkingWith.UserName);
 		}
 
 		//群聊
 		public ChatForm(User me,GroupInfo groupInfo,ImageList faceList,GetUserListHandler getUserList,
 			Hashtable adKeywords,Hashtable linkADList)
+			: this(me,null,groupInfo,faceList,getUserList,adKeywords,linkADList)
+		{
+			this.Text=string.Format("群 - {0}",groupInfo.GroupName);
+		}
+
+		private ChatForm(User me,User talkingWith,GroupInfo groupInfo,ImageList faceList,
+			GetUserListHandler getUserList,Hashtable adKeywords,Hashtable linkADList)
 		{
 			m_Me=me;
+			m_TalkingWith=talkingWith;
 			m_GroupInfo=groupInfo;
 			m_FaceList=faceList;
 			m_GetUserList=getUserList;
 			m_ADKeywords=adKeywords;
 			m_LinkADList=linkADList;
 			InitializeComponent();
-			this.Text=string.Format("群 - {0}",groupInfo.GroupName);
 		}
 
 		private void InitializeComponent()
