@@ -141,8 +141,11 @@ namespace EasyMessenger.Tests
             m_Fixture.Control.SendMessage(new EMMessage(MessageType.GroupMessage, m_Fixture.Me, null, "0123456789", MsgFont, Color.Black, text));
             var received = new MemoryStream();
             var buffer = new byte[65535];
-            while (!Encoding.UTF8.GetString(received.ToArray()).Contains(text))
+            Assert.True(MainControlFixture.WaitFor(() =>
+            {
                 received.Write(buffer, 0, remote.GetStream().Read(buffer, 0, buffer.Length));
+                return Encoding.UTF8.GetString(received.ToArray()).Contains(text);
+            }));
             remote.Close();
         }
 
