@@ -1726,7 +1726,8 @@ namespace EasyMessenger.GUI
 		{
 			lock(userListView)
 			{
-				for(int i=0;i<this.userListView.Items.Count;i++)
+				// From the end, so that removing an entry skips none after it.
+				for(int i=this.userListView.Items.Count-1;i>=0;i--)
 				{
 					ListViewItem item=userListView.Items[i];
 					User user_info=(User)item.Tag;
