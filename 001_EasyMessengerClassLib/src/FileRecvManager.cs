@@ -70,12 +70,14 @@ namespace EasyMessenger.ClassLib
 			}
 			while(!m_IsClosing)
 			{
-				// Blocks until a sender connects. Each handshake step below is one Receive
-				// answered by "OK".
-				Socket client = m_ListenSock.Accept();
+				// Blocks until a sender connects; Close makes it throw. Each handshake step below is
+				// one Receive answered by "OK".
+				Socket client = null;
 
 				try
 				{     
+					client = m_ListenSock.Accept();
+
 					//第一次发送文件，需要接收From，要求必须逐次接收用户信息
 					Array.Clear(m_DataBuff,0,m_DataBuff.Length);
 					m_DataLen = client.Receive(m_DataBuff, 0, m_DataBuff.Length, SocketFlags.None);
@@ -104,8 +106,7 @@ namespace EasyMessenger.ClassLib
 					m_DataLen = client.Receive(m_DataBuff, 0, m_DataBuff.Length, SocketFlags.None);
 					if( m_DataLen>0 )
 					{
-						// A non-numeric count throws here, and the outer catch silently drops the
-						// connection without closing the client.
+						// A non-numeric count throws here, and the outer catch closes the connection.
 						fileCount=Int32.Parse(m_UTF8.GetString(m_DataBuff,0,m_DataLen));
 						client.Send(m_UTF8.GetBytes("OK"));
 					}
@@ -158,6 +159,8 @@ namespace EasyMessenger.ClassLib
 				}
 				catch(Exception)
 				{
+					if(client!=null)
+						client.Close();
 				}
 			}//end of while
 

@@ -192,11 +192,11 @@ namespace EasyMessenger.ClassLib
 		//接收线程函数
 		private void StartThreadFun()
 		{
-			//发送本地已准备好
-			m_WorkSock.Send(m_UTF8.GetBytes("OK"));
-
 			try
 			{
+				//发送本地已准备好
+				m_WorkSock.Send(m_UTF8.GetBytes("OK"));
+
 				// Per file the order is relative path, then size, then raw bytes, each step
 				// acknowledged with "OK". A zero-size file gets no final "OK".
 				for(int i=0; i<m_FileCount; i++)

@@ -126,13 +126,23 @@ namespace EasyMessenger.ClassLib
         /// </summary>
         public void Stop()
         {
-            m_Sock.Shutdown(SocketShutdown.Both);
+            // Before the worker has made the socket there is nothing to stop; after the transfer
+            // the socket is closed already and Shutdown throws.
+            if (m_Sock == null)
+                return;
+            try
+            {
+                m_Sock.Shutdown(SocketShutdown.Both);
+            }
+            catch (Exception)
+            {
+            }
             m_Sock.Close();
         }
 
         /// <summary>
-        /// Any failure in Connect or the exchange sets Exp and raises FileSendCancelled. Disconect
-        /// runs only once Connect has succeeded.
+        /// Any failure in Connect or the exchange sets Exp, closes the socket and raises
+        /// FileSendCancelled. Disconect runs only once Connect has succeeded.
         /// </summary>
         private void SendThreadFun()
         {
@@ -153,6 +163,8 @@ namespace EasyMessenger.ClassLib
             catch (Exception exp)
             {
                 m_Exp = exp;
+                if (m_Sock != null)
+                    m_Sock.Close();
 
                 // All three events are raised on the sender thread, so Windows Forms handlers must
                 // marshal to the UI thread.

@@ -12,8 +12,7 @@ namespace EasyMessenger.ClassLib
 	public static class GetRealNameFromIP
 	{
 		/// <summary>
-		/// Stays null until the first GetName loads IPList.txt. SetName assumes that load has
-		/// already happened.
+		/// Stays null until the first GetName or SetName loads IPList.txt.
 		/// </summary>
 		static Hashtable ipNameHt;
 
@@ -22,10 +21,11 @@ namespace EasyMessenger.ClassLib
 		{
 			ipNameHt = new Hashtable();
 			string filePath=Path.Combine(Application.StartupPath,"IPList.txt");
+			FileStream fRead=null;
 			
 			try
 			{
-				FileStream fRead=new FileStream(filePath,FileMode.Open,FileAccess.Read,FileShare.ReadWrite);
+				fRead=new FileStream(filePath,FileMode.Open,FileAccess.Read,FileShare.ReadWrite);
 				StreamReader sr=new StreamReader(fRead,Encoding.UTF8);
 
 				// Peek returns -1 at the end of the file. Lines are "ip,name", and a line with no
@@ -43,16 +43,20 @@ namespace EasyMessenger.ClassLib
 					{
 						string ip=strLine.Substring(0,sepIndex).Trim();
 						string name=strLine.Substring(sepIndex+1).Trim();
-						// Add throws on a repeated IP. The catch then ends loading, keeping only
-						// the lines read so far.
-						ipNameHt.Add(ip,name);
+						// A repeated IP keeps the name of its first line, and loading goes on.
+						if(!ipNameHt.Contains(ip))
+							ipNameHt.Add(ip,name);
 					}
 				}
 				sr.Close();
-				fRead.Close();
 			}
 			catch(Exception)
 			{}
+			finally
+			{
+				if(fRead!=null)
+					fRead.Close();
+			}
 			
 		}
 
@@ -70,6 +74,9 @@ namespace EasyMessenger.ClassLib
 
 		public static void SetName(string ip,string name)
 		{
+			if(ipNameHt==null)
+				GetIPandName();
+
 			ipNameHt[ip]=name;
 			SaveToFile();
 		}

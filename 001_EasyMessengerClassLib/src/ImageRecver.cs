@@ -126,11 +126,15 @@ namespace EasyMessenger.ClassLib
                             finally
                             {
                                 stream.Close();
-                                if (File.Exists(filePath))
+                                // Only a whole image replaces the one already there.
+                                if (receivedLength >= fileLength)
                                 {
-                                    File.Delete(filePath);
+                                    if (File.Exists(filePath))
+                                    {
+                                        File.Delete(filePath);
+                                    }
+                                    File.Move(tempPath, filePath);
                                 }
-                                File.Move(tempPath, filePath);
                             }
                         }
                         catch

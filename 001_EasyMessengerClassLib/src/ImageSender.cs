@@ -56,7 +56,14 @@ namespace EasyMessenger.ClassLib
 
                     if (!m_Sock.Connected)
                     {
-                        m_Sock.Shutdown(SocketShutdown.Both);
+                        // Shutdown throws on a socket that never connected; Close still runs.
+                        try
+                        {
+                            m_Sock.Shutdown(SocketShutdown.Both);
+                        }
+                        catch
+                        {
+                        }
                         m_Sock.Close();
                         m_Sock = null;
                         return;
@@ -117,15 +124,16 @@ namespace EasyMessenger.ClassLib
                 }
                 finally
                 {
-                    // Disconnect throws on a socket that never connected; that is ignored.
+                    // Disconnect throws on a socket that never connected or was reset; that is
+                    // ignored and Close still runs.
                     try
                     {
                         m_Sock.Disconnect(false);
-                        m_Sock.Close();
                     }
                     catch
                     {
                     }
+                    m_Sock.Close();
                 }
                 #endregion
             }

@@ -119,6 +119,7 @@ namespace EasyMessenger.ClassLib
 			m_UdpSendThread.Start();
 
 			m_UdpRecvThread=new Thread(new ThreadStart(UDPRecieveThreadFun));
+			m_UdpRecvThread.IsBackground=true;
 			m_UdpRecvThread.Start();
 
 			m_UdpHandlerThread=new Thread(new ThreadStart(UDPHandlerThreadFun));
@@ -128,9 +129,11 @@ namespace EasyMessenger.ClassLib
 			m_ServerSendThread.Start();
 
 			m_ServerRecvThread=new Thread(new ThreadStart(TCPRecieveThreadFun));
+			m_ServerRecvThread.IsBackground=true;
 			m_ServerRecvThread.Start();
 
 			m_P2PRecvThread=new Thread(new ThreadStart(P2PRecieveThreadFun));
+			m_P2PRecvThread.IsBackground=true;
 			m_P2PRecvThread.Start();
 
 			m_TcpHandlerThread=new Thread(new ThreadStart(TCPHandlerThreadFun));
@@ -352,11 +355,11 @@ namespace EasyMessenger.ClassLib
 				{
 					TeleBase	tBase;
 					byte[] udpBytes;
-					for(int i=m_UDPSendList.Count-1;i>=0;i--)
+					while(m_UDPSendList.Count>0)
 					{
-						tBase=(TeleBase)m_UDPSendList[i];
+						tBase=(TeleBase)m_UDPSendList[0];
 						udpBytes=tBase.Bytes;
-						m_UDPSendList.RemoveAt(i);
+						m_UDPSendList.RemoveAt(0);
 						
 						try
 						{
@@ -502,27 +505,30 @@ namespace EasyMessenger.ClassLib
 					m_TCPSendList.TrimToSize();
 				}
 				
-				try
+				while(tcpBytesList.Count>0)
 				{
-					while(tcpBytesList.Count>0)
+					byte[] udpMsg=(byte[])tcpBytesList[0];
+					tcpBytesList.RemoveAt(0);
+					
+					TeleBase tele=new TeleBase(udpMsg);
+					TeleFunctionType tft=(TeleFunctionType)tele.TeleType;
+					
+					bool p2p=false;
+					string ipAddr=udpServer;
+					Socket tcpSendSocket=null;
+					try
 					{
-						byte[] udpMsg=(byte[])tcpBytesList[0];
-						tcpBytesList.RemoveAt(0);
-						
-						TeleBase tele=new TeleBase(udpMsg);
-						TeleFunctionType tft=(TeleFunctionType)tele.TeleType;
-						
-						bool p2p=false;
-						string ipAddr=udpServer;
 						if(tft==TeleFunctionType.P2PMessage)
 						{
 							TeleP2PMsg tp2pm=new TeleP2PMsg(udpMsg);
+							tele=tp2pm;
 							ipAddr=tp2pm.To.RealIP;
 							p2p=true;
 						}
 						else if(tft==TeleFunctionType.AutoReplyMessage)
 						{
 							TeleAutoReplyMsg tarm=new TeleAutoReplyMsg(udpMsg);
+							tele=tarm;
 							ipAddr=tarm.To.RealIP;
 							p2p=true;
 						}
@@ -535,7 +541,7 @@ namespace EasyMessenger.ClassLib
 						
 						if(ipAddr!=String.Empty)
 						{
-							Socket tcpSendSocket=new Socket(AddressFamily.InterNetwork,SocketType.Stream,ProtocolType.Tcp);
+							tcpSendSocket=new Socket(AddressFamily.InterNetwork,SocketType.Stream,ProtocolType.Tcp);
 							IPEndPoint tcpEndPoint;
 							
 							if(p2p)
@@ -550,14 +556,23 @@ namespace EasyMessenger.ClassLib
 							tcpSendSocket.Connect(tcpEndPoint);
 							tcpSendSocket.Send(udpMsg);
 							tcpSendSocket.Shutdown(SocketShutdown.Both);
-							tcpSendSocket.Close();
-							tcpSendSocket=null;
 						}
-						
 					}
-				}
-				catch(Exception)
-				{
+					catch(Exception e)
+					{
+						//点对点消息发送失败时通知上层, 发往服务器的失败不通知
+						if(p2p)
+						{
+							MessageSentFailedHandler(e,tele);
+						}
+					}
+					finally
+					{
+						if(tcpSendSocket!=null)
+						{
+							tcpSendSocket.Close();
+						}
+					}
 				}
 			}
 			
@@ -602,6 +617,12 @@ namespace EasyMessenger.ClassLib
 								Array.Copy(buffer,udpBytes,size);
 
 								udpRecvBC.Send(udpBytes);
+
+								//系统消息只在从服务器收到时处理
+								if(new TeleBase(udpBytes).TeleType==(byte)TeleFunctionType.SystemMessage)
+								{
+									TeleSystemMsgHandler(new RecievedPackageInfo(udpServer,udpBytes));
+								}
 							}
 						}
 					}
@@ -625,7 +646,10 @@ namespace EasyMessenger.ClassLib
 					}
 				}
 				
-				Thread.Sleep(DateTime.Now.Second*1000);
+				if(m_StopEvent.WaitOne(DateTime.Now.Second*1000,false))
+				{
+					return;
+				}
 			}
 		}
 
@@ -642,14 +666,20 @@ namespace EasyMessenger.ClassLib
 
 				while(true)
 				{
+					Socket acceptSocket=null;
 					try
 					{
-						Socket acceptSocket=socket.Accept();
+						acceptSocket=socket.Accept();
 
 						if(m_StopEvent.WaitOne(0,false))
 							break;
 
-						int bufferSize=acceptSocket.Receive(Recv,0,65535,SocketFlags.None);
+						//发送方发完即关闭连接, 所以一直读到连接关闭
+						int bufferSize=0,size;
+						while((size=acceptSocket.Receive(Recv,bufferSize,65535-bufferSize,SocketFlags.None))>0)
+						{
+							bufferSize+=size;
+						}
 
 						byte[] bytesData=new byte[bufferSize];
 						Array.Copy(Recv,bytesData,bufferSize);
@@ -667,7 +697,12 @@ namespace EasyMessenger.ClassLib
 						acceptSocket=null;
 					}
 					catch(Exception)
-					{}
+					{
+						if(acceptSocket!=null)
+						{
+							acceptSocket.Close();
+						}
+					}
 				}
 			}
 			catch(Exception)
@@ -699,10 +734,10 @@ namespace EasyMessenger.ClassLib
 					m_UDPRecieveList.Clear();
 				}
 
-				for(int i=udpMsgList.Count-1;i>=0;i--)
+				while(udpMsgList.Count>0)
 				{
-					RecievedPackageInfo rpInfo=(RecievedPackageInfo)udpMsgList[i];
-					udpMsgList.RemoveAt(i);
+					RecievedPackageInfo rpInfo=(RecievedPackageInfo)udpMsgList[0];
+					udpMsgList.RemoveAt(0);
 					
 					TeleBase tb=new TeleBase(rpInfo.DataBytes);
 					
@@ -787,6 +822,12 @@ namespace EasyMessenger.ClassLib
 
 		private void TeleSystemMsgHandler(RecievedPackageInfo rpInfo)
 		{
+			//只接受来自消息服务器的系统消息
+			if(rpInfo.RemoteIP!=udpServer)
+			{
+				return;
+			}
+
 			TeleSystemMsg tsmsg=new TeleSystemMsg(rpInfo.DataBytes);
 			
 			string msg=tsmsg.Msg.MsgContent;			
@@ -1071,7 +1112,8 @@ namespace EasyMessenger.ClassLib
 		/// <returns>在用户列表中存在时返回相应用户的指针,否则为null</returns>
 		private User FindUser(User destUser)
 		{
-			foreach(User item in m_UserList)
+			//遍历副本, 列表可能正被其他线程修改
+			foreach(User item in (ArrayList)m_UserList.Clone())
 			{
 				if(destUser.IP.CompareTo(item.IP)==0)
 				{

@@ -67,7 +67,10 @@ namespace EasyMessenger.ClassLib
 			}
 			catch(Exception)
 			{
-				// After a failure the client is dropped, so the next Recv rejoins the group.
+				// After a failure the client is closed and dropped, so the next Recv binds the port
+				// again and rejoins the group.
+				if(s!=null)
+					s.Close();
 				s=null;
 				return null;
 			}

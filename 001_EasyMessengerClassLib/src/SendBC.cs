@@ -39,8 +39,10 @@ namespace EasyMessenger.ClassLib
             }
             catch (Exception)
             {
-                // On failure the client is dropped and rebuilt on the next Send. This message is
+                // On failure the client is closed and rebuilt on the next Send. This message is
                 // lost silently.
+                if (s != null)
+                    s.Close();
                 s = null;
             }
         }

@@ -108,7 +108,7 @@ namespace EasyMessenger.ClassLib
             System.Text.Encoding myEncoding = System.Text.Encoding.UTF8;
 
             //解析消息字体
-            byte[] tmpBytes = myEncoding.GetBytes(m_MsgFont.FontFamily.ToString());
+            byte[] tmpBytes = myEncoding.GetBytes(m_MsgFont.FontFamily.Name);
             // Each field takes exactly its fixed width: longer text is cut at the width and
             // shorter text is zero-padded, so the offsets stay fixed at 0, 60, 70 and 85.
             for (int i = 0; i < FontLength; ++i)

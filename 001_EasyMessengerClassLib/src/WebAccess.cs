@@ -18,19 +18,27 @@ namespace EasyMessenger.ClassLib
             // 等访问
             System.Net.HttpWebResponse response = (System.Net.HttpWebResponse)request.GetResponse();
 
-            // 从服务器获取响应, 并取得响应的数据流
-            System.IO.Stream responseStream = response.GetResponseStream();
-            // Reached only on a success status, since GetResponse throws WebException for error
-            // statuses. The body is always decoded as UTF-8, whatever charset the server declares.
-            System.IO.StreamReader reader = new System.IO.StreamReader(
-                responseStream, System.Text.Encoding.UTF8);
-            // 读取响应流中的数据
-            string responseContent = reader.ReadToEnd();
-            // 关闭读取和响应流
-            reader.Close();
-            responseStream.Close();
+            try
+            {
+                // 从服务器获取响应, 并取得响应的数据流
+                System.IO.Stream responseStream = response.GetResponseStream();
+                // Reached only on a success status, since GetResponse throws WebException for error
+                // statuses. The body is always decoded as UTF-8, whatever charset the server declares.
+                System.IO.StreamReader reader = new System.IO.StreamReader(
+                    responseStream, System.Text.Encoding.UTF8);
+                // 读取响应流中的数据
+                string responseContent = reader.ReadToEnd();
+                // 关闭读取和响应流
+                reader.Close();
+                responseStream.Close();
 
-            return responseContent;
+                return responseContent;
+            }
+            finally
+            {
+                // 读取出错时也释放连接
+                response.Close();
+            }
         }
         #endregion
     }

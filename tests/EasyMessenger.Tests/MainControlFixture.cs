@@ -24,6 +24,7 @@ namespace EasyMessenger.Tests
         public readonly ArrayList Logoffs = new ArrayList();
         public readonly ArrayList Messages = new ArrayList();
         public readonly ArrayList GroupsAdded = new ArrayList();
+        public readonly ArrayList SendFailures = new ArrayList();
         public FileRecvHandler FileOffer;
 
         public MainControlFixture()
@@ -32,6 +33,7 @@ namespace EasyMessenger.Tests
             Control.OnUserLogoff += u => Add(Logoffs, u);
             Control.OnMessageRecieved += m => Add(Messages, m);
             Control.OnGroupAdded += (from, g) => Add(GroupsAdded, g);
+            Control.OnMessageSentFailed += (e, m) => Add(SendFailures, m);
             Control.OnFileRecieving += r => FileOffer(r);
             m_Server = Process.Start(new ProcessStartInfo("mono", "\"" + Path.Combine(
                 Path.GetDirectoryName(new Uri(typeof(MainControlFixture).Assembly.CodeBase).LocalPath), "MessageServer.exe") + "\"")

@@ -58,15 +58,39 @@ namespace EasyMessenger.Tests
             {
                 m_Fixture.Control.SetAutoReply(new AutoReplyInfo(false, String.Empty));
             }
+
+            // A private message that a slow network delivers in two pieces is read whole.
+            string slow = "分两段 " + Guid.NewGuid();
+            byte[] packet = new TeleP2PMsg(new TeleUser(me), new TeleUser(me), new TeleMessage(MsgFont, Color.Green, slow)).Bytes;
+            var peer = new TcpClient("127.0.0.1", ConstData.P2PMsgPort);
+            peer.GetStream().Write(packet, 0, 400);
+            Thread.Sleep(300);
+            peer.GetStream().Write(packet, 400, packet.Length - 400);
+            peer.Close();
+            Assert.NotNull(Received(slow));
         }
 
         [Fact]
-        public void AnOfflineUserCannotBeWrittenTo()
+        public void AnOfflineUserCannotBeWrittenToAndAnUnreachableOneIsReported()
         {
             User offline = new User("离线", "10.66.0.1", 1, "", "");
             var e = Assert.Throws<Exception>(() => m_Fixture.Control.SendMessage(
                 new EMMessage(MessageType.P2PMessage, m_Fixture.Me, offline, String.Empty, MsgFont, Color.Black, "x")));
             Assert.Equal("对不起,该用户目前不在线!", e.Message);
+
+            // Online, but its address has no route here: the failure is reported, and the message
+            // after it still goes out.
+            var send = new SendBC();
+            TeleUser far = new TeleUser("不可达", "10.66.0.5", 2, "", ConstData.EMVersion, "10.66.0.5", "");
+            send.Send(new TeleLogin(far).Bytes);
+            User unreachable = MainControlFixture.WaitFor(m_Fixture.Logins, (User u) => u.IP == "10.66.0.5");
+            Assert.NotNull(unreachable);
+            string lost = "发不出 " + Guid.NewGuid(), next = "接着发 " + Guid.NewGuid();
+            m_Fixture.Control.SendMessage(new EMMessage(MessageType.P2PMessage, m_Fixture.Me, unreachable, String.Empty, MsgFont, Color.Black, lost));
+            m_Fixture.Control.SendMessage(new EMMessage(MessageType.P2PMessage, m_Fixture.Me, MeOnline(), String.Empty, MsgFont, Color.Black, next));
+            Assert.NotNull(MainControlFixture.WaitFor(m_Fixture.SendFailures, (EMMessage m) => m.MsgContent == lost));
+            Assert.NotNull(Received(next));
+            send.Send(new TeleLogoff(far).Bytes);
         }
 
         [Fact]
@@ -150,11 +174,20 @@ namespace EasyMessenger.Tests
         }
 
         [Fact]
-        public void ASystemMessageThroughTheServerChangesTheServer()
+        public void ASystemMessageThroughTheServerChangesTheServerAndOneFromElsewhereDoesNot()
         {
             string before = DataManager.GetUDPServer();
             try
             {
+                // Sent straight to this program from another address than the server's: ignored.
+                var stranger = new TcpClient(new System.Net.IPEndPoint(System.Net.IPAddress.Parse("127.0.0.2"), 0));
+                stranger.Connect("127.0.0.1", ConstData.P2PMsgPort);
+                byte[] forged = new TeleSystemMsg(new TeleMessage(MsgFont, Color.Black, "change_server_ip 10.66.0.98")).Bytes;
+                stranger.GetStream().Write(forged, 0, forged.Length);
+                stranger.Close();
+                Thread.Sleep(1000);
+                Assert.Equal(before, DataManager.GetUDPServer());
+
                 var sender = new TcpClient("127.0.0.1", ConstData.ServerMsgPort);
                 byte[] packet = new TeleSystemMsg(new TeleMessage(MsgFont, Color.Black, "change_server_ip 10.66.0.99")).Bytes;
                 sender.GetStream().Write(packet, 0, packet.Length);

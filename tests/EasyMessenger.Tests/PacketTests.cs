@@ -117,8 +117,11 @@ namespace EasyMessenger.Tests
         }
 
         [Fact]
-        public void AnUnreadableFontSizeFallsBackToTheDefault()
+        public void TheFontFamilyIsKeptAndAnUnreadableFontSizeFallsBackToTheDefault()
         {
+            var serif = new Font(FontFamily.GenericSerif, 12F);
+            Assert.Equal(serif.Name, new TeleMessage(new TeleMessage(serif, Color.Red, "x").InfoBytes).MsgFont.Name);
+
             byte[] bytes = (byte[])Msg.InfoBytes.Clone();
             for (int i = 60; i < 70; i++) bytes[i] = (byte)'x';
             var msg = new TeleMessage(bytes);

@@ -92,6 +92,14 @@ namespace EasyMessenger.Tests
             GetRealNameFromIP.SetName("10.200.0.1", "王五");
             Assert.Equal("王五", GetRealNameFromIP.GetName("10.200.0.1"));
             Assert.Contains("10.200.0.1,王五", File.ReadAllLines(Path.Combine(Application.StartupPath, "IPList.txt")));
+
+            // A name stored first thing after a start keeps the names stored before.
+            FieldInfo table = typeof(GetRealNameFromIP).GetField("ipNameHt", BindingFlags.NonPublic | BindingFlags.Static);
+            table.SetValue(null, null);
+            GetRealNameFromIP.SetName("10.200.0.2", "赵六");
+            table.SetValue(null, null);
+            Assert.Equal("王五", GetRealNameFromIP.GetName("10.200.0.1"));
+            Assert.Equal("赵六", GetRealNameFromIP.GetName("10.200.0.2"));
         }
 
         [Fact]

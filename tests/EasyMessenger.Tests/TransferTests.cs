@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Net.Sockets;
+using System.Text;
 using System.Threading;
 using EasyMessenger.ClassLib;
 using Xunit;
@@ -104,6 +106,45 @@ namespace EasyMessenger.Tests
                 "ReceivedImages", Path.GetFileName(picture));
             Assert.True(MainControlFixture.WaitFor(() => File.Exists(stored)));
             Assert.Equal(bytes, File.ReadAllBytes(stored));
+
+            // A second transfer of that name that breaks off leaves the stored picture as it was.
+            var peer = new TcpClient("127.0.0.1", ConstData.ImageTransPort);
+            peer.ReceiveTimeout = 20000;
+            NetworkStream stream = peer.GetStream();
+            var ok = new byte[2];
+            foreach (byte[] step in new[] { new TeleUser(Peer()).InfoBytes, Encoding.UTF8.GetBytes(Path.GetFileName(picture)),
+                Encoding.UTF8.GetBytes(bytes.Length.ToString()) })
+            {
+                stream.Write(step, 0, step.Length);
+                Assert.Equal(2, stream.Read(ok, 0, 2));
+            }
+            stream.Write(bytes, 0, 1000);
+            peer.Client.Shutdown(SocketShutdown.Send);
+            Assert.Equal(0, stream.Read(ok, 0, 2));
+            peer.Close();
+            Assert.Equal(bytes, File.ReadAllBytes(stored));
+        }
+
+        [Fact]
+        public void AnOfferWhoseSenderHasGoneIsCancelledAlsoWhenAcceptedAfterwards()
+        {
+            string file = Path.Combine(NewFolder(), "a.txt");
+            File.WriteAllText(file, "x");
+            var sender = new FileSender(Peer(), Peer(), Path.GetDirectoryName(file), new[] { file }, 1);
+            FileRecver recver = null;
+            int cancels = 0;
+            m_Fixture.FileOffer = r =>
+            {
+                r.FileRecvCancelled += x => Interlocked.Increment(ref cancels);
+                recver = r;
+            };
+            sender.Start();
+            Assert.True(MainControlFixture.WaitFor(() => recver != null));
+            sender.Stop();
+            Assert.True(MainControlFixture.WaitFor(() => cancels == 1));
+            recver.SaveFolder = NewFolder();
+            recver.Start();
+            Assert.True(MainControlFixture.WaitFor(() => cancels == 2));
         }
     }
 }
