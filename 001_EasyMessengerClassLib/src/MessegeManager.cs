@@ -1113,7 +1113,7 @@ namespace EasyMessenger.ClassLib
 		private User FindUser(User destUser)
 		{
 			//遍历副本, 列表可能正被其他线程修改
-			foreach(User item in (ArrayList)m_UserList.Clone())
+			foreach(User item in GetUserList())
 			{
 				if(destUser.IP.CompareTo(item.IP)==0)
 				{
