@@ -1173,7 +1173,11 @@ namespace EasyMessenger.ClassLib
 				m_Me.RealIP=user.RealIP;
 			}
 
-            m_UserList.Add(user);
+            //只在改动列表时持有 m_UserList 本身(不是 SyncRoot), 以便副本总是完整的
+            lock(m_UserList)
+            {
+                m_UserList.Add(user);
+            }
             
 			if(OnUserLogin!=null)
 			{
@@ -1183,7 +1187,10 @@ namespace EasyMessenger.ClassLib
 
 		public ArrayList GetUserList()
 		{
-			return (ArrayList)m_UserList.Clone();
+			lock(m_UserList)
+			{
+				return (ArrayList)m_UserList.Clone();
+			}
 		}
 
 		/// <summary>
@@ -1192,7 +1199,10 @@ namespace EasyMessenger.ClassLib
 		/// <param name="user">要删除的用户信息</param>
 		private void RemoveUser(User user)
 		{
-			m_UserList.Remove(user);
+			lock(m_UserList)
+			{
+				m_UserList.Remove(user);
+			}
 			if(OnUserLogoff!=null)
 			{
 				this.OnUserLogoff(user);
