@@ -1173,7 +1173,8 @@ namespace EasyMessenger.ClassLib
 				m_Me.RealIP=user.RealIP;
 			}
 
-            //只在改动列表时持有 m_UserList 本身(不是 SyncRoot), 以便副本总是完整的
+            //改动列表和取副本时持有 m_UserList 本身, 以便副本总是完整的; 不用 SyncRoot,
+            //因为处理线程持有 SyncRoot 时用 Invoke 通知界面, 而界面线程发消息时要取副本
             lock(m_UserList)
             {
                 m_UserList.Add(user);
