@@ -88,7 +88,7 @@ namespace EasyMessenger.ClassLib
 
 					// The first packet must be exactly 369 bytes, the fixed TeleUser size. Any
 					// other length drops the connection.
-					if( m_DataLen==369 )
+					if( m_DataLen==TeleUser.UserInfoLength )
 					{
 						TeleUser from_temp = new TeleUser(m_DataBuff);
 						from=new User(from_temp.UserName,from_temp.IP,from_temp.FaceIndex,from_temp.UserDiscribe,from_temp.EMVersion,from_temp.RealIP,from_temp.FaceFileName);

@@ -74,7 +74,7 @@ namespace EasyMessenger.ClassLib
                             socket.ReceiveTimeout = 0x3e8;
                             Array.Clear(this.m_DataBuff, 0, this.m_DataBuff.Length);
                             this.m_DataLen = socket.Receive(this.m_DataBuff, 0, this.m_DataBuff.Length, SocketFlags.None);
-                            if (this.m_DataLen == 0x171)
+                            if (this.m_DataLen == TeleUser.UserInfoLength)
                             {
                                 TeleUser user = new TeleUser(this.m_DataBuff);
                                 new User(user.UserName, user.IP, user.FaceIndex, user.UserDiscribe, user.EMVersion, user.RealIP, user.FaceFileName);

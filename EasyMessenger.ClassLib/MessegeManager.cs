@@ -471,7 +471,7 @@ namespace EasyMessenger.ClassLib
 	
     	        if(rbytes!=null)
         	    {
-            	    if(rbytes.Length>=6)
+            	    if(rbytes.Length>=TeleBase.MsgHeaderLength)
                 	{
                     	lock(m_UDPRecieveList.SyncRoot)
 	                    {
@@ -611,7 +611,7 @@ namespace EasyMessenger.ClassLib
 								throw new Exception();
 							}
 							
-							if(size>6)
+							if(size>TeleBase.MsgHeaderLength)
 							{
 								byte[] udpBytes=new byte[size];
 								Array.Copy(buffer,udpBytes,size);

@@ -34,14 +34,14 @@ namespace EasyMessenger.ClassLib
 		}
 
 		//新建，发送
-		public TeleAddGroup(TeleUser from, TeleUser to, TeleGroupInfo groupInfo) : base(7)
+		public TeleAddGroup(TeleUser from, TeleUser to, TeleGroupInfo groupInfo) : base((byte)TeleFunctionType.AddGroup)
 		{
 			this.m_From=from;
 			this.m_To=to;
 			this.m_GroupInfo=groupInfo;
 
-			AddInfoToBytes(m_From.InfoBytes,369);
-			AddInfoToBytes(m_To.InfoBytes,369);
+			AddInfoToBytes(m_From.InfoBytes,TeleUser.UserInfoLength);
+			AddInfoToBytes(m_To.InfoBytes,TeleUser.UserInfoLength);
 			AddInfoToBytes(m_GroupInfo.InfoBytes,TeleGroupInfo.GroupInfoLength);
 		}
 	
@@ -50,17 +50,17 @@ namespace EasyMessenger.ClassLib
 		{
 			// Layout: 6-byte header, 369-byte sender and 369-byte target, so the group record
 			// starts at offset 744.
-			int nIndex=6;
+			int nIndex=TeleBase.MsgHeaderLength;
 
 			//读取发送方TeleUser
-			byte[] bytesFrom=GetInfoFromBytes(nIndex,369);
+			byte[] bytesFrom=GetInfoFromBytes(nIndex,TeleUser.UserInfoLength);
 			this.m_From=new TeleUser(bytesFrom);
-			nIndex+=369;
+			nIndex+=TeleUser.UserInfoLength;
 
 			//读取接受方TeleUser
-			byte[] bytesTo=GetInfoFromBytes(nIndex,369);
+			byte[] bytesTo=GetInfoFromBytes(nIndex,TeleUser.UserInfoLength);
 			this.m_To=new TeleUser(bytesTo);
-			nIndex+=369;
+			nIndex+=TeleUser.UserInfoLength;
 			
 			//读取组群信息
 			byte[] bytesGroup=GetInfoFromBytes(nIndex,TeleGroupInfo.GroupInfoLength);

@@ -35,12 +35,12 @@ namespace EasyMessenger.ClassLib
 		private const int GroupIDLength=20;
 
 		//新建，发送
-		public TeleAlive(TeleUser user,ArrayList groupIDList) : base(1)
+		public TeleAlive(TeleUser user,ArrayList groupIDList) : base((byte)TeleFunctionType.Alive)
 		{
 			m_UserInfo=user;
 			m_GroupIDList=groupIDList;
 			
-			AddInfoToBytes(user.InfoBytes,369);
+			AddInfoToBytes(user.InfoBytes,TeleUser.UserInfoLength);
 			if(groupIDList!=null)
 			{
 				Encoding encoding=Encoding.UTF8;
@@ -57,10 +57,10 @@ namespace EasyMessenger.ClassLib
 		public TeleAlive(byte[] bytes) : base(bytes)
 		{
 			//读取TeleUser
-			int nIndex=6;
-			byte[] bytesUser=GetInfoFromBytes(nIndex,369);
+			int nIndex=TeleBase.MsgHeaderLength;
+			byte[] bytesUser=GetInfoFromBytes(nIndex,TeleUser.UserInfoLength);
 			m_UserInfo=new TeleUser(bytesUser);
-			nIndex+=369;
+			nIndex+=TeleUser.UserInfoLength;
 
 			//读取自己所属的群组ID
 			m_GroupIDList=new ArrayList();

@@ -10,7 +10,7 @@ namespace EasyMessenger.ClassLib
     public class TeleGroupMsg : TeleBase
     {
         private const int GroupIDLength = 1172;
-        private const int MessageLength = 3085;
+        private const int MessageLength = TeleMessage.MsgInfoLength;
 
         private TeleUser m_From;
         public TeleUser From
@@ -31,7 +31,7 @@ namespace EasyMessenger.ClassLib
         }
 
         public TeleGroupMsg(TeleUser from, string groupID, TeleMessage msg)
-            : base(5)
+            : base((byte)TeleFunctionType.GroupMessage)
         {
             m_From = from;
             m_Msg = msg;

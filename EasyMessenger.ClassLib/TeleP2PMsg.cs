@@ -33,35 +33,35 @@ namespace EasyMessenger.ClassLib
 		}
 
 		//新建，发送
-		public TeleP2PMsg(TeleUser from,TeleUser to,TeleMessage msg) : base(4)
+		public TeleP2PMsg(TeleUser from,TeleUser to,TeleMessage msg) : base((byte)TeleFunctionType.P2PMessage)
 		{
 			m_From=from;
 			m_To=to;
 			m_Msg=msg;
 
-			AddInfoToBytes(m_From.InfoBytes,369);
-			AddInfoToBytes(m_To.InfoBytes,369);
-			AddInfoToBytes(m_Msg.InfoBytes,3085);
+			AddInfoToBytes(m_From.InfoBytes,TeleUser.UserInfoLength);
+			AddInfoToBytes(m_To.InfoBytes,TeleUser.UserInfoLength);
+			AddInfoToBytes(m_Msg.InfoBytes,TeleMessage.MsgInfoLength);
 		}
 	
 		//接收，分解
 		public TeleP2PMsg(byte[] bytes) : base(bytes)
 		{
 			// The message body starts at offset 6+369+369, which is 744.
-			int nIndex=6;
+			int nIndex=TeleBase.MsgHeaderLength;
 
 			//读取发送方TeleUser
-			byte[] bytesFrom=GetInfoFromBytes(nIndex,369);
+			byte[] bytesFrom=GetInfoFromBytes(nIndex,TeleUser.UserInfoLength);
 			m_From=new TeleUser(bytesFrom);
-			nIndex+=369;
+			nIndex+=TeleUser.UserInfoLength;
 
 			//读取接受方TeleUser
-			byte[] bytesTo=GetInfoFromBytes(nIndex,369);
+			byte[] bytesTo=GetInfoFromBytes(nIndex,TeleUser.UserInfoLength);
 			m_To=new TeleUser(bytesTo);
-			nIndex+=369;
+			nIndex+=TeleUser.UserInfoLength;
 
 			//读取TeleMessage
-			byte[] bytesMsg=GetInfoFromBytes(nIndex,3085);
+			byte[] bytesMsg=GetInfoFromBytes(nIndex,TeleMessage.MsgInfoLength);
 			m_Msg=new TeleMessage(bytesMsg);
 		}
 	}

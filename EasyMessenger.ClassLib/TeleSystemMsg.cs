@@ -16,20 +16,20 @@ namespace EasyMessenger.ClassLib
 		}
 
 		//新建，发送
-		public TeleSystemMsg(TeleMessage msg) : base(9)
+		public TeleSystemMsg(TeleMessage msg) : base((byte)TeleFunctionType.SystemMessage)
 		{
 			m_Msg=msg;
 
-			AddInfoToBytes(msg.InfoBytes,3085);
+			AddInfoToBytes(msg.InfoBytes,TeleMessage.MsgInfoLength);
 		}
 	
 		//接收，分解
 		public TeleSystemMsg(byte[] bytes) : base(bytes)
 		{
-			int nIndex=6;
+			int nIndex=TeleBase.MsgHeaderLength;
 
 			//读取TeleMessage
-			byte[] bytesMsg=GetInfoFromBytes(nIndex,3085);
+			byte[] bytesMsg=GetInfoFromBytes(nIndex,TeleMessage.MsgInfoLength);
 			m_Msg=new TeleMessage(bytesMsg);
 		}
 	}
