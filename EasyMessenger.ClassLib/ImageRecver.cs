@@ -10,7 +10,7 @@ namespace EasyMessenger.ClassLib
 
     public class ImageRecver
     {
-        private byte[] m_DataBuff = new byte[0xffff];
+        private byte[] m_DataBuff = new byte[65535];
         private int m_DataLen;
         private Socket m_ListenSock;
         private bool m_IsClosing;
@@ -66,18 +66,16 @@ namespace EasyMessenger.ClassLib
                         long fileLength;
                         FileStream stream;
                         string tempPath;
-                        Assembly assembly = Assembly.GetAssembly(base.GetType());
+                        Assembly assembly = Assembly.GetAssembly(this.GetType());
                         string directoryName = assembly.Location.Substring(0, assembly.Location.LastIndexOf(Path.DirectorySeparatorChar));
                         try
                         {
-                            socket.SendTimeout = 0x3e8;
-                            socket.ReceiveTimeout = 0x3e8;
+                            socket.SendTimeout = 1000;
+                            socket.ReceiveTimeout = 1000;
                             Array.Clear(this.m_DataBuff, 0, this.m_DataBuff.Length);
                             this.m_DataLen = socket.Receive(this.m_DataBuff, 0, this.m_DataBuff.Length, SocketFlags.None);
                             if (this.m_DataLen == TeleUser.UserInfoLength)
                             {
-                                TeleUser user = new TeleUser(this.m_DataBuff);
-                                new User(user.UserName, user.IP, user.FaceIndex, user.UserDiscribe, user.EMVersion, user.RealIP, user.FaceFileName);
                                 socket.Send(this.m_UTF8.GetBytes("OK"));
                             }
                             else

@@ -116,10 +116,9 @@ namespace EasyMessenger.ClassLib
                             }
                         }
                     }
-                    catch (Exception exp)
+                    catch (Exception)
                     {
                         // Failures in the exchange end here and are not recorded in m_Exp.
-                        exp.ToString();
                     }
                 }
                 finally

@@ -5,7 +5,6 @@ using System.Net;
 using System.Threading;
 using System.Windows.Forms;
 using System.Timers;
-using EasyMessenger.ClassLib;
 
 namespace EasyMessenger.ClassLib
 {
@@ -314,7 +313,7 @@ namespace EasyMessenger.ClassLib
 								new User("系统消息",m_Me.IP,0,String.Empty,ConstData.EMVersion,"0.0.0.0",String.Empty),
 								null,
 								groupInfo.GroupID,
-								new System.Drawing.Font("SimSun", 9.75F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((System.Byte)(0))),
+								new System.Drawing.Font("SimSun", 9.75F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, 0),
 								System.Drawing.Color.Blue,
 								String.Format("[ {0} ] 退出了 [ {1} ] 讨论组!",DataManager.GetUserInfo().UserName,groupInfo.GroupName));
 			
@@ -980,7 +979,7 @@ namespace EasyMessenger.ClassLib
 
 					if(this.AutoReply.AutoReplyFlag)
 					{
-						TeleMessage tMessage=new TeleMessage(new System.Drawing.Font("SimSun", 9.75F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((System.Byte)(0))),System.Drawing.Color.Blue,AutoReply.AutoReplyMsg);
+						TeleMessage tMessage=new TeleMessage(new System.Drawing.Font("SimSun", 9.75F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, 0),System.Drawing.Color.Blue,AutoReply.AutoReplyMsg);
 						TeleAutoReplyMsg tMsg=new TeleAutoReplyMsg(p2pMsg.To,p2pMsg.From,tMessage);
 
 						Add2UDPSendList(tMsg);
@@ -1094,7 +1093,7 @@ namespace EasyMessenger.ClassLib
 				//检查组成员列表
 				this.AliveMe();
 				
-				TeleMessage tMessage=new TeleMessage(new System.Drawing.Font("SimSun", 9.75F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((System.Byte)(0))),
+				TeleMessage tMessage=new TeleMessage(new System.Drawing.Font("SimSun", 9.75F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, 0),
 					System.Drawing.Color.Blue,
 					String.Format("[ {0} ] 已被 [ {1} ] 邀请加入 [ {2} ] 讨论组!",toUser.UserName,fromUser.UserName,newGroup.GroupName));
 				TeleGroupMsg tMsg=new TeleGroupMsg(new TeleUser("系统消息",toUser.IP,0,String.Empty,ConstData.EMVersion,"0.0.0.0",String.Empty),newGroup.GroupID,tMessage);

@@ -22,7 +22,7 @@ namespace EasyMessenger.ClassLib
             // The user block starts right after the header, in the order the sending constructor
             // wrote it.
             int offset = TeleBase.MsgHeaderLength;
-            byte[] userInfoBytes = GetInfoFromBytes(offset, EasyMessenger.ClassLib.TeleUser.UserInfoLength);
+            byte[] userInfoBytes = GetInfoFromBytes(offset, TeleUser.UserInfoLength);
             m_UserInfo = new TeleUser(userInfoBytes);
         }
     }

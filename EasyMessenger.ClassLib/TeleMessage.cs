@@ -130,7 +130,7 @@ namespace EasyMessenger.ClassLib
             }
 
             //解析消息字体颜色大小
-            tmpBytes = myEncoding.GetBytes(m_FontColor.Name.ToString());
+            tmpBytes = myEncoding.GetBytes(m_FontColor.Name);
             for (int i = 0; i < FontColorLength; ++i)
             {
                 if (i < tmpBytes.Length)
@@ -140,7 +140,7 @@ namespace EasyMessenger.ClassLib
             }
 
             //解析消息内容
-            tmpBytes = myEncoding.GetBytes(m_MsgContent.ToString());
+            tmpBytes = myEncoding.GetBytes(m_MsgContent);
             // Content is cut at 3000 UTF-8 bytes, not characters; a cut inside a multi-byte
             // character leaves a broken tail after decoding.
             for (int i = 0; i < MsgContentLenght; ++i)
@@ -159,22 +159,18 @@ namespace EasyMessenger.ClassLib
             System.Text.Encoding encode = System.Text.Encoding.UTF8;
             int offset = 0;
 
-            string msgFontString = encode.GetString(m_InfoBytes, offset, FontLength);
             // Only zero padding is trimmed; a field that filled its whole width has no padding to
             // trim.
-            string msgFontName = msgFontString.Trim(new char[]{(char)0});
-            offset += EasyMessenger.ClassLib.TeleMessage.FontLength;
+            string msgFontName = encode.GetString(m_InfoBytes, offset, FontLength).Trim(new char[]{'\0'});
+            offset += FontLength;
 
-            string msgFontSizeStr = encode.GetString(m_InfoBytes, offset, FontSizeLength);
-            string msgFontSizeString = msgFontSizeStr.Trim(new char[]{(char)0});
-            offset += EasyMessenger.ClassLib.TeleMessage.FontSizeLength;
+            string msgFontSizeString = encode.GetString(m_InfoBytes, offset, FontSizeLength).Trim(new char[]{'\0'});
+            offset += FontSizeLength;
 
-            string msgFontColorStr = encode.GetString(m_InfoBytes, offset, FontColorLength);
-            string msgFontColorString = msgFontColorStr.Trim(new char[]{(char)0});
-            offset += EasyMessenger.ClassLib.TeleMessage.FontColorLength;
+            string msgFontColorString = encode.GetString(m_InfoBytes, offset, FontColorLength).Trim(new char[]{'\0'});
+            offset += FontColorLength;
 
-            string msgContentStr = encode.GetString(m_InfoBytes, offset, MsgContentLenght);
-            string msgContentString = msgContentStr.Trim(new char[]{(char)0});
+            string msgContentString = encode.GetString(m_InfoBytes, offset, MsgContentLenght).Trim(new char[]{'\0'});
             
 
             float msgFontSize;
