@@ -104,7 +104,7 @@ namespace EasyMessenger.GUI
 		private ToolStripMenuItem toolStripMenuItemRealName;
 		private TabPage tabPage4;
 		private ListView toolsListView;
-		private ImageList toolsＩmageList;
+		private ImageList toolsImageList;
 		private LinkForm m_LinkForm=null;
 		
 		private ArrayList m_ChatFormList=null;
@@ -238,7 +238,7 @@ namespace EasyMessenger.GUI
             this.tabControl = new System.Windows.Forms.TabControl();
             this.tabPage4 = new System.Windows.Forms.TabPage();
             this.toolsListView = new System.Windows.Forms.ListView();
-            this.toolsＩmageList = new System.Windows.Forms.ImageList(this.components);
+            this.toolsImageList = new System.Windows.Forms.ImageList(this.components);
             this.statusStrip.SuspendLayout();
             this.contextMenuStripUserListView.SuspendLayout();
             this.contextMenuGroupListView.SuspendLayout();
@@ -1279,7 +1279,7 @@ namespace EasyMessenger.GUI
             listViewItem30.ToolTipText = "定时关机, 定时重启计算机.";
             this.toolsListView.Items.AddRange(new System.Windows.Forms.ListViewItem[] {
             listViewItem30});
-            this.toolsListView.LargeImageList = this.toolsＩmageList;
+            this.toolsListView.LargeImageList = this.toolsImageList;
             this.toolsListView.Location = new System.Drawing.Point(3, 3);
             this.toolsListView.Name = "toolsListView";
             this.toolsListView.ShowItemToolTips = true;
@@ -1290,11 +1290,11 @@ namespace EasyMessenger.GUI
             this.toolsListView.View = System.Windows.Forms.View.Tile;
             this.toolsListView.DoubleClick += new System.EventHandler(this.toolsListView_DoubleClick);
             // 
-            // toolsＩmageList
+            // toolsImageList
             // 
-            this.toolsＩmageList.ImageStream = ((System.Windows.Forms.ImageListStreamer)(resources.GetObject("toolsＩmageList.ImageStream")));
-            this.toolsＩmageList.TransparentColor = System.Drawing.Color.Transparent;
-            this.toolsＩmageList.Images.SetKeyName(0, "PowerDes.ico");
+            this.toolsImageList.ImageStream = ((System.Windows.Forms.ImageListStreamer)(resources.GetObject("toolsImageList.ImageStream")));
+            this.toolsImageList.TransparentColor = System.Drawing.Color.Transparent;
+            this.toolsImageList.Images.SetKeyName(0, "PowerDes.ico");
             // 
             // MainForm
             // 
