@@ -661,7 +661,7 @@ namespace EasyMessenger.ClassLib
 				socket.Bind(ep);
 				socket.Listen(10);
 
-				byte[] Recv=new byte[65535];
+				byte[] recvBuffer=new byte[65535];
 
 				while(true)
 				{
@@ -675,13 +675,13 @@ namespace EasyMessenger.ClassLib
 
 						//发送方发完即关闭连接, 所以一直读到连接关闭
 						int bufferSize=0,size;
-						while((size=acceptSocket.Receive(Recv,bufferSize,65535-bufferSize,SocketFlags.None))>0)
+						while((size=acceptSocket.Receive(recvBuffer,bufferSize,65535-bufferSize,SocketFlags.None))>0)
 						{
 							bufferSize+=size;
 						}
 
 						byte[] bytesData=new byte[bufferSize];
-						Array.Copy(Recv,bytesData,bufferSize);
+						Array.Copy(recvBuffer,bytesData,bufferSize);
 
 						string ipAddr=((IPEndPoint)acceptSocket.RemoteEndPoint).Address.ToString();
 						lock(m_UDPRecieveList.SyncRoot)

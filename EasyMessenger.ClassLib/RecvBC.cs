@@ -12,7 +12,7 @@ namespace EasyMessenger.ClassLib
 	{
 		private System.Net.IPAddress m_Addr=IPAddress.Parse(ConstData.UDPIP);
 		private byte[] m_Message;                                             //接收的字节流
-		private System.Net.Sockets.UdpClient s;                    //用于接收广播的UDP无连接套接字
+		private System.Net.Sockets.UdpClient m_UdpClient;                    //用于接收广播的UDP无连接套接字
 		private string m_RemoteIP=String.Empty;
 
 		public string RemoteIP
@@ -28,25 +28,25 @@ namespace EasyMessenger.ClassLib
 		{
 			try
 			{
-				// s is always null here, so the constructor never opens the socket. The first Recv
-				// does it.
-				if(s!=null)
+				// m_UdpClient is always null here, so the constructor never opens the socket. The first
+				// Recv does it.
+				if(m_UdpClient!=null)
 				{
-					s= new UdpClient(ConstData.UDPPort);
-					s.JoinMulticastGroup(m_Addr);
+					m_UdpClient= new UdpClient(ConstData.UDPPort);
+					m_UdpClient.JoinMulticastGroup(m_Addr);
 				}
 			}
 			catch(Exception)
 			{
-				s=null;
+				m_UdpClient=null;
 			}
 		}
 
 		//析构函数
 		~ RecvBC() 
 		{
-			if(s!=null)
-				s.Close();
+			if(m_UdpClient!=null)
+				m_UdpClient.Close();
 		}
 
 		//接收广播
@@ -54,14 +54,14 @@ namespace EasyMessenger.ClassLib
 		{
 			try
 			{
-				if(s==null)
+				if(m_UdpClient==null)
 				{
-					s= new UdpClient(ConstData.UDPPort);
-					s.JoinMulticastGroup(m_Addr);
+					m_UdpClient= new UdpClient(ConstData.UDPPort);
+					m_UdpClient.JoinMulticastGroup(m_Addr);
 				}
 				System.Net.IPEndPoint iep=null;
 				// Blocks until a datagram arrives, and iep is filled with the sender's address.
-				m_Message=s.Receive(ref iep);
+				m_Message=m_UdpClient.Receive(ref iep);
 				m_RemoteIP=iep.Address.ToString();
 				return m_Message;
 			}
@@ -69,9 +69,9 @@ namespace EasyMessenger.ClassLib
 			{
 				// After a failure the client is closed and dropped, so the next Recv binds the port
 				// again and rejoins the group.
-				if(s!=null)
-					s.Close();
-				s=null;
+				if(m_UdpClient!=null)
+					m_UdpClient.Close();
+				m_UdpClient=null;
 				return null;
 			}
 		}

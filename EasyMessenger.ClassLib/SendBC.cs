@@ -8,42 +8,42 @@ namespace EasyMessenger.ClassLib
     /// </summary>
     public class SendBC
     {
-        private UdpClient s;
+        private UdpClient m_UdpClient;
 
         public SendBC()
         {
             try
             {
-                s = new UdpClient(ConstData.UDPIP, ConstData.UDPPort);
+                m_UdpClient = new UdpClient(ConstData.UDPIP, ConstData.UDPPort);
             }
             catch (Exception)
             {
-                s = null;
+                m_UdpClient = null;
             }
         }
 
         ~SendBC()
         {
-            if (s != null)
-                s.Close();
+            if (m_UdpClient != null)
+                m_UdpClient.Close();
         }
 
         public void Send(byte[] message)
         {
             try
             {
-                if (s == null)
-                    s = new UdpClient(ConstData.UDPIP, ConstData.UDPPort);
+                if (m_UdpClient == null)
+                    m_UdpClient = new UdpClient(ConstData.UDPIP, ConstData.UDPPort);
 
-                s.Send(message, message.Length);
+                m_UdpClient.Send(message, message.Length);
             }
             catch (Exception)
             {
                 // On failure the client is closed and rebuilt on the next Send. This message is
                 // lost silently.
-                if (s != null)
-                    s.Close();
-                s = null;
+                if (m_UdpClient != null)
+                    m_UdpClient.Close();
+                m_UdpClient = null;
             }
         }
     }
