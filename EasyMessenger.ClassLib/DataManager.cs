@@ -342,7 +342,7 @@ namespace EasyMessenger.ClassLib
 			SaveUrlList();
 		}
 
-		public static void DelteUrl(URLInfo urlInfo)
+		public static void DeleteUrl(URLInfo urlInfo)
 		{
 			// Assumes GetUrlList has already filled the cache. The removal compares references.
 			m_UrlList.Remove(urlInfo);

@@ -142,7 +142,7 @@ namespace EasyMessenger.ClassLib
 
         /// <summary>
         /// Any failure in Connect or the exchange sets Exp, closes the socket and raises
-        /// FileSendCancelled. Disconect runs only once Connect has succeeded.
+        /// FileSendCancelled. Disconnect runs only once Connect has succeeded.
         /// </summary>
         private void SendThreadFun()
         {
@@ -157,7 +157,7 @@ namespace EasyMessenger.ClassLib
                 }
                 finally
                 {
-                    Disconect();
+                    Disconnect();
                 }
             }
             catch (Exception exp)
@@ -180,7 +180,7 @@ namespace EasyMessenger.ClassLib
             this.m_Sock.Connect(m_Recver.RealIP, ConstData.FileTransPort);
         }
 
-        private void Disconect()
+        private void Disconnect()
         {
             this.m_Sock.Disconnect(false);
             this.m_Sock.Close();

@@ -22,12 +22,12 @@ namespace EasyMessenger.ClassLib
         private const int FontColorLength = 15; 
 
         //消息内容最大长度
-        private const int MsgContentLenght = 3000;
+        private const int MsgContentLength = 3000;
 
         //消息结构长度
         public const int MsgInfoLength = 3085; 
         //# MsgInfoLength = FontLength + FontSizeLength 
-        //#                 + FontColorLength + MsgContentLenght
+        //#                 + FontColorLength + MsgContentLength
         //#               = 60 + 10 + 15 + 3000
         //#               = 3085;
 
@@ -143,7 +143,7 @@ namespace EasyMessenger.ClassLib
             tmpBytes = myEncoding.GetBytes(m_MsgContent);
             // Content is cut at 3000 UTF-8 bytes, not characters; a cut inside a multi-byte
             // character leaves a broken tail after decoding.
-            for (int i = 0; i < MsgContentLenght; ++i)
+            for (int i = 0; i < MsgContentLength; ++i)
             {
                 if (i < tmpBytes.Length)
                     m_InfoBytes[offset++] = tmpBytes[i];
@@ -170,7 +170,7 @@ namespace EasyMessenger.ClassLib
             string msgFontColorString = encode.GetString(m_InfoBytes, offset, FontColorLength).Trim(new char[]{'\0'});
             offset += FontColorLength;
 
-            string msgContentString = encode.GetString(m_InfoBytes, offset, MsgContentLenght).Trim(new char[]{'\0'});
+            string msgContentString = encode.GetString(m_InfoBytes, offset, MsgContentLength).Trim(new char[]{'\0'});
             
 
             float msgFontSize;

@@ -35,7 +35,7 @@ namespace EasyMessenger.GUI
 		private AutoReplyInfo m_AutoReply;
 		private bool m_AutoReplyChanged=false;
 		private string m_UDPServer;
-		private bool m_UDPServerChaged=false;
+		private bool m_UDPServerChanged=false;
 
 		public User UserInfo
 		{
@@ -62,9 +62,9 @@ namespace EasyMessenger.GUI
 			get { return m_UDPServer; }
 		}
 
-		public bool UDPServerChaged
+		public bool UDPServerChanged
 		{
-			get { return m_UDPServerChaged; }
+			get { return m_UDPServerChanged; }
 		}
 
 		public ConfigurationForm(User myInfo,ImageList faceList,AutoReplyInfo autoReply,string udpServer)
@@ -227,7 +227,7 @@ namespace EasyMessenger.GUI
 				|| m_AutoReply.AutoReplyMsg!=m_OldAutoReply.AutoReplyMsg;
 
 			m_UDPServer=server;
-			m_UDPServerChaged=server!=m_OldUDPServer;
+			m_UDPServerChanged=server!=m_OldUDPServer;
 
 			this.DialogResult=DialogResult.OK;
 			this.Close();

@@ -87,7 +87,7 @@ namespace EasyMessenger.GUI
 		private TabPage tabPage2;
 		private ListView groupListView;
 		private ColumnHeader columnHeader2;
-		private ToolStrip grouptTolStrip;
+		private ToolStrip groupToolStrip;
 		private TabPage tabPage1;
 		private ListView userListView;
 		private ColumnHeader columnHeader1;
@@ -231,7 +231,7 @@ namespace EasyMessenger.GUI
             this.tabPage2 = new System.Windows.Forms.TabPage();
             this.groupListView = new System.Windows.Forms.ListView();
             this.columnHeader2 = new System.Windows.Forms.ColumnHeader();
-            this.grouptTolStrip = new System.Windows.Forms.ToolStrip();
+            this.groupToolStrip = new System.Windows.Forms.ToolStrip();
             this.tabPage1 = new System.Windows.Forms.TabPage();
             this.userListView = new System.Windows.Forms.ListView();
             this.columnHeader1 = new System.Windows.Forms.ColumnHeader();
@@ -1134,7 +1134,7 @@ namespace EasyMessenger.GUI
             // 
             this.tabPage2.BackgroundImageLayout = System.Windows.Forms.ImageLayout.Zoom;
             this.tabPage2.Controls.Add(this.groupListView);
-            this.tabPage2.Controls.Add(this.grouptTolStrip);
+            this.tabPage2.Controls.Add(this.groupToolStrip);
             this.tabPage2.ImageIndex = 1;
             this.tabPage2.Location = new System.Drawing.Point(4, 42);
             this.tabPage2.Name = "tabPage2";
@@ -1178,15 +1178,15 @@ namespace EasyMessenger.GUI
             this.columnHeader2.Text = "群组名";
             this.columnHeader2.Width = 200;
             // 
-            // grouptTolStrip
+            // groupToolStrip
             // 
-            this.grouptTolStrip.Dock = System.Windows.Forms.DockStyle.Bottom;
-            this.grouptTolStrip.Location = new System.Drawing.Point(3, 468);
-            this.grouptTolStrip.Name = "grouptTolStrip";
-            this.grouptTolStrip.Size = new System.Drawing.Size(228, 25);
-            this.grouptTolStrip.TabIndex = 1;
-            this.grouptTolStrip.Text = "toolStrip1";
-            this.grouptTolStrip.Visible = false;
+            this.groupToolStrip.Dock = System.Windows.Forms.DockStyle.Bottom;
+            this.groupToolStrip.Location = new System.Drawing.Point(3, 468);
+            this.groupToolStrip.Name = "groupToolStrip";
+            this.groupToolStrip.Size = new System.Drawing.Size(228, 25);
+            this.groupToolStrip.TabIndex = 1;
+            this.groupToolStrip.Text = "toolStrip1";
+            this.groupToolStrip.Visible = false;
             // 
             // tabPage1
             // 
@@ -1551,7 +1551,7 @@ namespace EasyMessenger.GUI
 				ListViewItem item=new ListViewItem(gp.GroupName);
 				// Only the first group from DataManager is the LAN group. It gets image 0 and
 				// ListView group 0, and it is excluded from delete, join and exit in the context
-				// menu. ChageIconFace assumes the same i==0 rule. Other groups get image 1 when
+				// menu. ChangeIconFace assumes the same i==0 rule. Other groups get image 1 when
 				// joined and 3 when not.
 				item.ImageIndex=(i==0)?0:((gp.GroupJoinFlag)?1:3);
 				item.Tag=gp;
@@ -1648,7 +1648,7 @@ namespace EasyMessenger.GUI
 					m_MainControl.SetAutoReply(m_ConfigForm.AutoReply);
 				}
 				// The new server is only saved; it takes effect after a restart.
-				if(m_ConfigForm.UDPServerChaged)
+				if(m_ConfigForm.UDPServerChanged)
 				{
 					DataManager.SetUDPServer(m_ConfigForm.UDPServer);
 					MessageBox.Show(this,"消息服务器的设置已经变更，请重新启动Easy Messenger!","Easy Messenger");
@@ -1690,12 +1690,12 @@ namespace EasyMessenger.GUI
 		/// </summary>
 		private void OnUserLogin(User loginUser)
 		{
-			UserHandler hander=new UserHandler(AddUser2UserList);
+			UserHandler handler=new UserHandler(AddUser2UserList);
 			object[] param=new object[1];
 			param[0]=loginUser;
 			// MainControl events are marshalled to the UI thread with Invoke, which blocks the
 			// caller until the list has been updated.
-			this.Invoke(hander,param);
+			this.Invoke(handler,param);
 		}
 
 		private void AddUser2UserList(User user)
@@ -1716,13 +1716,13 @@ namespace EasyMessenger.GUI
 		/// </summary>
 		private void OnUserLogoff(User logoffUser)
 		{
-			UserHandler hander=new UserHandler(RevomeUserFromUserList);
+			UserHandler handler=new UserHandler(RemoveUserFromUserList);
 			object[] param=new object[1];
 			param[0]=logoffUser;
-			this.Invoke(hander,param);
+			this.Invoke(handler,param);
 		}
 
-		private void RevomeUserFromUserList(User user)
+		private void RemoveUserFromUserList(User user)
 		{
 			lock(userListView)
 			{
@@ -1842,12 +1842,12 @@ namespace EasyMessenger.GUI
 				lock(m_MessageList.SyncRoot)
 				{
 					this.DispatchMessage();
-					this.ChageIconFace();
+					this.ChangeIconFace();
 				}
 			}
 		}
 
-		private void ChageIconFace()
+		private void ChangeIconFace()
 		{
 			// Called every tick, so while messages are queued the tray icon swaps each tick, a
 			// full blink every 1.4 s. The equality tests compare Icon references, so
@@ -2174,13 +2174,13 @@ namespace EasyMessenger.GUI
 		/// <summary>
 		/// 当聊天窗口关闭
 		/// </summary>
-		private void OnChatFormClosing(ChatForm chartForm)
+		private void OnChatFormClosing(ChatForm chatForm)
 		{
 			lock(m_ChatFormList.SyncRoot)
 			{
 				// Removing a form that is not in the list does nothing, so forms already removed
 				// by CloseGroupChatForm pass through harmlessly.
-				m_ChatFormList.Remove(chartForm);
+				m_ChatFormList.Remove(chatForm);
 			}
 		}
 		#endregion
@@ -2529,7 +2529,7 @@ namespace EasyMessenger.GUI
 				"删除确认",MessageBoxButtons.YesNo,MessageBoxIcon.Question,MessageBoxDefaultButton.Button2);
 			if(dr==DialogResult.Yes)
 			{
-				DataManager.DelteUrl(urlInfo);
+				DataManager.DeleteUrl(urlInfo);
 				InitUrlList();
 			}
 		}

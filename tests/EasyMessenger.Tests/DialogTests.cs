@@ -49,7 +49,7 @@ namespace EasyMessenger.Tests
             Assert.True(form.AutoReplyChanged);
             Assert.True(form.AutoReply.AutoReplyFlag);
             Assert.Equal("我不在", form.AutoReply.AutoReplyMsg);
-            Assert.True(form.UDPServerChaged);
+            Assert.True(form.UDPServerChanged);
             Assert.Equal("10.1.1.9", form.UDPServer);
         }
 

@@ -79,7 +79,7 @@ namespace EasyMessenger.Tests
                 if (info.URLText == text) saved = info;
             Assert.Equal("http://a.example/", saved.URLLink);
 
-            DataManager.DelteUrl(saved);
+            DataManager.DeleteUrl(saved);
             Reread("m_UrlListGot");
             foreach (URLInfo info in DataManager.GetUrlList())
                 Assert.NotEqual(text, info.URLText);
