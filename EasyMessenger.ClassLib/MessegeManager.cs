@@ -323,7 +323,7 @@ namespace EasyMessenger.ClassLib
 		}
 		
 		/// <summary>
-		/// 湿UDP发送列表中添加数据
+		/// 向UDP发送列表中添加数据
 		/// </summary>
 		/// <param name="tele">udp消息</param>
 		private void Add2UDPSendList(TeleBase tele)
